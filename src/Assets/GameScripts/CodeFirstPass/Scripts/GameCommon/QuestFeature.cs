@@ -1,0 +1,11 @@
+using GameFramework.Event;
+using QFramework;
+using UnityEngine;
+
+namespace Torvibex
+{
+    public class ScoreTargetCompleteEvent
+    {
+        public cfg.score.Score ScoreInfo;
+    }
+}

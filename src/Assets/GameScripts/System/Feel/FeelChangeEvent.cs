@@ -1,0 +1,8 @@
+namespace Torvibex
+{
+    public class FeelChangeEvent
+    {
+        public int NpcID;
+        public int Value;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Torvibex
+{
+    public class SellOrBuyItmeEvent
+    {
+        public int Type;
+    }
+}

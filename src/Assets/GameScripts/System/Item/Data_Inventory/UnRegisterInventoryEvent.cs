@@ -1,0 +1,10 @@
+namespace Torvibex
+{
+	/// <summary>
+	/// 注销Inventory事件
+	/// </summary>
+	public class UnRegisterInventoryEvent
+	{
+		public InventoryItemData Data;
+	}
+}

@@ -1,0 +1,7 @@
+namespace Torvibex
+{
+    public class UnlockItemEvent
+    {
+        public int ItemID;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Torvibex
+{
+    /// <summary>
+    /// 卸载事件
+    /// </summary>
+    public class UnLoadItemEvent
+    {
+    }
+}

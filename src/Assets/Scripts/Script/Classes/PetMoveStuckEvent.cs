@@ -1,0 +1,7 @@
+namespace Torvibex
+{
+	public class PetMoveStuckEvent
+	{
+		public string PetID;
+	}
+}

@@ -1,0 +1,7 @@
+namespace Torvibex
+{
+	public class PetRemovedFromTheSceneEvent
+	{
+		public string PetID;
+	}
+}

@@ -1,0 +1,7 @@
+namespace Torvibex
+{
+	public class SpecifiedBehaviorEvent
+	{
+		public string Key;
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+using QFramework;
+namespace Torvibex
+{
+	public class UIPetManagerPanelData : UIPanelData
+	{
+	}
+}

@@ -1,0 +1,117 @@
+using UnityEngine;
+using QFramework;
+
+namespace Torvibex
+{
+    /// <summary>
+    /// 条件触发器
+    /// </summary>
+    public class ConditionDialogue : MonoBehaviour
+    {
+        [Header("触发条件")]
+        public GameCondition Condition;
+        [Header("触发设置")]
+        public TriggerMode ConditionTriggerMode = TriggerMode.Start;
+        public bool TriggerOnce = true;
+        public float CheckInterval = 1f;
+        [Header("开启其他监听")]
+        public bool QuestUpdateEvent;
+        public bool GameStateChangedEvent_Bool;
+        [Header("对话触发器和对话ID")]
+        public DialogueTrigger DialogueTrigger;
+        public int DialogueID;
+        public bool AutoDialogue;
+
+        // 状态
+        private bool mHasTriggered = false;
+        private float mLastCheckTime = 0f;
+
+        public enum TriggerMode
+        {
+            Start,
+            Update,
+            Periodic,
+            Manual,
+        }
+
+        private void Start()
+        {
+            if (ConditionTriggerMode == TriggerMode.Start)
+            {
+                CheckCondition();
+            }
+            
+            if (QuestUpdateEvent)
+                TypeEventSystem.Global.Register<QuestUpdateEvent>((evevtData) =>
+                {
+                    CheckCondition();
+                }).UnRegisterWhenGameObjectDestroyed(gameObject);
+            
+            if (GameStateChangedEvent_Bool)
+                TypeEventSystem.Global.Register<GameStateChangedEvent>((evevtData) =>
+                {
+                    CheckCondition();
+                }).UnRegisterWhenGameObjectDestroyed(gameObject);
+        }
+
+        private void Update()
+        {
+            if (ConditionTriggerMode == TriggerMode.Update)
+            {
+                CheckCondition();
+            }
+            else if (ConditionTriggerMode == TriggerMode.Periodic)
+            {
+                if (Time.time - mLastCheckTime >= CheckInterval)
+                {
+                    CheckCondition();
+                    mLastCheckTime = Time.time;
+                }
+            }
+        }
+
+        /// <summary>
+        /// 检查条件并触发
+        /// </summary>
+        public void CheckCondition()
+        {
+            if (TriggerOnce && mHasTriggered) return;
+
+            bool isMet = Condition != null && Condition.IsMet();
+
+            if (isMet)
+            {
+                mHasTriggered = true;
+            }
+
+            if (isMet)
+            {
+                DialogueTrigger.DialogueID = DialogueID;
+                ActionKit.DelayFrame(10,() =>
+                {
+                    if (AutoDialogue) 
+                        DialogueTrigger.StartDialogue();
+                }).StartGlobal();
+            }
+        }
+
+        /// <summary>
+        /// 手动触发条件检查
+        /// 可以从外部调用
+        /// </summary>
+        [ContextMenu("手动检查条件")]
+        public void ManualCheck()
+        {
+            CheckCondition();
+        }
+
+        /// <summary>
+        /// 重置触发状态
+        /// 允许条件再次触发
+        /// </summary>
+        public void ResetTrigger()
+        {
+            mHasTriggered = false;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using QFramework;
+
+namespace Torvibex
+{
+	public class UIQuestPanelData : UIPanelData
+	{
+        
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using QFramework;
+
+namespace Torvibex
+{
+    public class CreateMiningItemEvent
+    {
+        public int ItemID;
+        public int Count;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Torvibex
+{
+    public class CollectionBrokenEvent
+    {
+        public int ConfigID;
+    }
+}

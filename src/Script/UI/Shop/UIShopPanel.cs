@@ -1,0 +1,15 @@
+using System;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using QFramework;
+using QFramework.CoreKit;
+
+namespace Torvibex
+{
+    public class UIShopPanelData : UIPanelData
+    {
+        public int ShopID;
+        public Action ExitAction;
+    }
+}

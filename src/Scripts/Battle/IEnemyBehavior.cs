@@ -1,0 +1,7 @@
+namespace Torvibex
+{
+    public interface IEnemyBehavior
+    {
+        void DecideAction(BattlePetData enemy, BattlePetData player, BattleFlowController battleFlowController);
+    }
+}

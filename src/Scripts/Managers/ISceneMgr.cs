@@ -1,0 +1,9 @@
+namespace Torvibex
+{
+    public interface ISceneMgr
+    {
+        void EnterScene();
+        void UpdateScene();
+        void ExitScene();
+    }
+}

@@ -1,0 +1,9 @@
+using QFramework;
+using UnityEngine;
+
+namespace Torvibex
+{
+	public class UIHandBookFloatingPopData : UIPanelData
+	{
+	}
+}

@@ -1,0 +1,7 @@
+using QFramework;
+namespace Torvibex
+{
+	public class UIHandBookPanelData : UIPanelData
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using Luban;
+
+namespace cfg.shop
+{ 
+public enum ShopType
+{
+    Shop = 0,
+    Temp_Stall = 1,
+}
+
+}

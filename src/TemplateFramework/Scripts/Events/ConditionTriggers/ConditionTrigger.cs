@@ -1,0 +1,90 @@
+using UnityEngine;
+
+namespace Torvibex
+{
+    /// <summary>
+    /// 条件触发器
+    /// </summary>
+    public class ConditionTrigger : MonoBehaviour
+    {
+        [Header("触发条件")]
+        public GameCondition Condition;
+        [Header("触发设置")]
+        public TriggerMode ConditionTriggerMode = TriggerMode.Start;
+        public bool TriggerOnce = true;
+        public float CheckInterval = 1f;
+        
+        // 状态
+        private bool mHasTriggered = false;
+        private float mLastCheckTime = 0f;
+
+        public enum TriggerMode
+        {
+            Start,
+            Update,
+            Periodic,
+            Manual,
+        }
+
+        private void Start()
+        {
+            if (ConditionTriggerMode == TriggerMode.Start)
+            {
+                CheckCondition();
+            }
+        }
+
+        private void Update()
+        {
+            if (ConditionTriggerMode == TriggerMode.Update)
+            {
+                CheckCondition();
+            }
+            else if (ConditionTriggerMode == TriggerMode.Periodic)
+            {
+                if (Time.time - mLastCheckTime >= CheckInterval)
+                {
+                    CheckCondition();
+                    mLastCheckTime = Time.time;
+                }
+            }
+        }
+
+        /// <summary>
+        /// 检查条件并触发
+        /// </summary>
+        public void CheckCondition()
+        {
+            if (TriggerOnce && mHasTriggered) return;
+
+            if (Condition != null && Condition.IsMet())
+            {
+                Debug.Log(111);
+                mHasTriggered = true;
+            }
+            else
+            {
+                Debug.Log(222);
+            }
+        }
+
+        /// <summary>
+        /// 手动触发条件检查
+        /// 可以从外部调用
+        /// </summary>
+        [ContextMenu("手动检查条件")]
+        public void ManualCheck()
+        {
+            CheckCondition();
+        }
+
+        /// <summary>
+        /// 重置触发状态
+        /// 允许条件再次触发
+        /// </summary>
+        public void ResetTrigger()
+        {
+            mHasTriggered = false;
+        }
+    }
+}
