@@ -99,6 +99,14 @@ public enum QuestStatus
     InProgress = 2,
     ReadyToTurnIn = 3,
     Completed = 4,
+    // 调用方使用的别名
+    NotAccept = NotStarted,
+    Active = InProgress,
+    Accepted = InProgress,
+    CanTurnIn = ReadyToTurnIn,
+    CanBeAccepted = ReadyToTurnIn,
+    Turned = Completed,
+    WaitForRewardClaim = Completed,
 }
 
 }

@@ -34,6 +34,10 @@ public enum ManageSkillType
     Planting = 10,
     Watering = 11,
     Fishing = 12,
+    Build = 13,
+    Building = 13,
+    IndividualBuilding = 14,
+    Power = 15,
 }
 
 public enum BattleEnvironmentType
@@ -114,6 +118,12 @@ public enum ConditionsType
     Asleep = 6,
     Dizzy = 7,
     Flinch = 8,
+    Healthy = 0,
+    Poison = 1,
+    Blind = 9,
+    Confusion = 10,
+    Frozen = 11,
+    Heavy = 12,
 }
 
 }

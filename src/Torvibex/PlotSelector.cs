@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 namespace Torvibex
 {
-    public class PlotSelector : ViewController, ICanInteract
+    public class PlotSelector : ViewController, ICanInteract, IController
 	{
 		private bool mHasHide = false;
 

@@ -1,6 +1,5 @@
 using cfg.item;
 using cfg.tool;
-using Torvibex.Config;
 using QFramework;
 using System.Collections.Generic;
 using UnityEngine;
@@ -120,7 +119,7 @@ namespace Torvibex
 					var toolData = this.GetModel<ConfigModel>().GetTable().TbTool.DataMap[player.PlayerState.HandheldItem.ItemID];
 					var itemData = this.GetModel<ConfigModel>().GetTable().TbItem
                         .DataList.Find(d => d.Id == player.PlayerState.HandheldItem.ItemID);
-                    player.PlayerAnimation.ShowTool();
+                    player.PlayerAnimation.ShowTool(true);
                     player.PlayerAnimation.SetToolSprite(itemData.Icon);
                 }
             }

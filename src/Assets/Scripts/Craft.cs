@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 namespace Torvibex
 {
-    public class Craft : ViewController, ICanBuiding, ICanInteract
+    public class Craft : ViewController, ICanBuiding, ICanInteract, IController
     {
         private InteractionOptions mInteractionOptions;
         private UIWorkProgressPanel mWorkProgressPanel;

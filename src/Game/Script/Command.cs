@@ -4,23 +4,14 @@ using System.Linq;
 using QFramework;
 using cfg;
 using DG.Tweening;
-using BehaviorDesigner.Runtime;
 using Sirenix.OdinInspector;
 using UnityEngine.Events;
 using UnityEngine;
-using cfg.nodeDataInfo;
-using cfg.constructionInfo;
-using cfg.scene;
 using cfg.item;
-using cfg.magicArrayInfo;
-using cfg.rule;
-using cfg.route;
 using cfg.pet;
-using cfg.pointRace;
 using cfg.enemy;
 using cfg.reward;
 using Random = UnityEngine.Random;
-using cfg.storyEvent;
 
 namespace Torvibex
 {
@@ -50,7 +41,7 @@ namespace Torvibex
                 }),
             });
 
-            this.SendCommand<Command_SetGameStateFlag<int>>(new Command_SetGameStateFlag<int>()
+            this.SendCommand(new Command_SetGameStateFlag<int>()
             {
                 Flag = ConfigModel.Flag_Temp_EnemyEncounterConfigID,
                 Key = ConfigModel.Flag_Temp_EnemyEncounterConfigID,

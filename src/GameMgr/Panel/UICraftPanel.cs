@@ -68,7 +68,7 @@ namespace Torvibex
 			mMenuOptions = new List<GameObject>();
 
 			cfg.construction.Construction constructionData = Game.Interface.GetModel<ConfigModel>().GetTable().TBConstruction.DataList.Find(d => d.Id == mData.Craft.ConfigInfoID);
-			foreach (Craft craft in constructionData.CraftIdList_Ref)
+			foreach (cfg.craft.Craft craft in constructionData.CraftIdList_Ref)
 			{
 				mMenuOptionPrefab.InstantiateWithParent(CraftSlot.transform).Self(s =>
 				{
@@ -213,7 +213,7 @@ namespace Torvibex
 		public void UpdateCraftInfo(int configID)
 		{
 			mCrafInfoID = configID;
-			Craft crafInfo = Game.Interface.GetModel<ConfigModel>().GetTable().TBCraft.DataList.Find(d => d.Id == configID);
+			cfg.craft.Craft crafInfo = Game.Interface.GetModel<ConfigModel>().GetTable().TBCraft.DataList.Find(d => d.Id == configID);
 			cfg.item.Item itemData = Game.Interface.GetModel<ConfigModel>().GetTable().TbItem.DataList.Find(d => d.Id == crafInfo.CraftTarget.TargetId);
 			text_ItemName.text = itemData.Name.Localized();
 			text_InventoryCount.text = $"{"Currently In-stock".Localized()}：{Game.Interface.GetSystem<InventorySystem>().GetInventoryCount(itemData.Id)}";
@@ -271,7 +271,7 @@ namespace Torvibex
 			mTargetCount = count;
 			text_TargetCount.text = count.ToString();
 
-			Craft crafInfo = Game.Interface.GetModel<ConfigModel>().GetTable().TBCraft.DataList.Find(d => d.Id == mCrafInfoID);
+			cfg.craft.Craft crafInfo = Game.Interface.GetModel<ConfigModel>().GetTable().TBCraft.DataList.Find(d => d.Id == mCrafInfoID);
 			text_Workload.text = $"{"Workload".Localized()}：{(crafInfo.Workload * count == 0 ? "-" : (object)(crafInfo.Workload * count))}";
 
 			foreach (var expend in ExpendItemList.GetComponentsInChildren<ExpendItem>())

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace Torvibex
 {
-    public class PetControl : ViewController, ICanBuiding, ICanInteract
+    public class PetControl : ViewController, ICanBuiding, ICanInteract, IController
     {
         public Work mWork;
         private FSM<BuildState> mFsm = new FSM<BuildState>();
@@ -534,7 +534,7 @@ namespace Torvibex
                     {
                         PetData data;
                         this.GetSystem<PetSystem>().GetPetData(eventData.PetID,out data);
-                        if (data!=null && data.Status!= LocationStatus.WorkInBase)
+                        if (data!=null && data.Status!= (int)LocationStatus.WorkInBase)
                         {
                             if (data.MovingItemIDs.Count> 0)
                             {

@@ -17,6 +17,7 @@ namespace Torvibex
     {
         START = 0,
         WON = 3,
+        Win = WON,
         LOST = 4,
         FLEE = 5,
     }

@@ -21,9 +21,9 @@ namespace Torvibex
         {
             foreach (BuffBase buff in this.GetSystem<BuffSystem>().Buffs)
             {
-                if (buff is EatDiningBuff)
+                if (buff is EatDiningBuff eatDiningBuff)
                 {
-                    buff.RemainingTime = buff.Duration;
+                    eatDiningBuff.RemainingTime = eatDiningBuff.Duration;
                     return;
                 }
             }

@@ -10,6 +10,8 @@ namespace Torvibex
         ShortcutBar = 3,
         SellCrate = 4,
         AutomaticFeeder = 5,
+        BARREL = SellCrate, // 售货箱
+        EDGE = Wild, // 场景/模拟等非玩家持有的容器
     }
 
     public enum CraftState

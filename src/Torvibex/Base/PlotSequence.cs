@@ -30,7 +30,8 @@ namespace Torvibex
             Running,
             Paused,
             Completed,
-            Stopped
+            Stopped,
+            None = NotStarted
         }
         
         private void Start()

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 namespace Torvibex
 {
-	public class SoilFarm : ViewController,ICanInteract,ICanFarm
+	public class SoilFarm : ViewController,ICanInteract,ICanFarm, IController
 	{
 		public int              FlooringID;
 		public TileData         mTileData;

@@ -308,7 +308,7 @@ public class ConfigModel : AbstractModel
 
     public static readonly string Flag_PlayerModel_Dialogue_End= "PlayerModel_Dialogue_End";
 
-    public static readonly string Flag_PlayerModel_PlotSequenceRecord = "PlayerModel_PlotSequenceRecord";
+    public const string Flag_PlayerModel_PlotSequenceRecord = "PlayerModel_PlotSequenceRecord";
 
     public static readonly string Flag_PlayerModel_SchoolYear = "PlayerModel_SchoolYear";
     public static readonly string Flag_PlayerModel_SchoolYearCanUpgrade = "PlayerModel_SchoolYearCanUpgrade";

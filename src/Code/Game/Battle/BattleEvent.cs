@@ -92,7 +92,7 @@ namespace Torvibex
     public class PetGetExpEvent
     {
         // ( 宝可梦, 获取经验, 与升级所需经验差之成功 )
-        public List<(BattlePetData, int, int)> Infos;
+        public List<(BattlePetData Pet, int oldExp, int Level)> Infos;
     }
 
     // 表现层 宝可梦升级事件

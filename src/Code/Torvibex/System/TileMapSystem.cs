@@ -4,7 +4,6 @@ using QFramework;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.Tilemaps;
-using Torvibex.Contruct.Decorations;
 
 namespace Torvibex
 {

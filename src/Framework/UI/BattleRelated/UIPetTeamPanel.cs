@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
-using cfg.battle;
 using DG.Tweening;
 using QFramework;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.U2D;
 using UnityEngine.UI;
-using static cfg.equipment.EquipmentEnum;
 
 namespace Torvibex
 {
@@ -330,7 +328,7 @@ namespace Torvibex
             {
                 (mManageSkillIconPrefab.InstantiateWithParent(ManageSkill) as GameObject).Self(s =>
                 {
-                    s.GetComponent<img_ManageSkillIcon>().Init(skill.skillID, skill.curEnhancementLv);
+                    s.GetComponent<img_ManageSkillIcon>().Init(skill.skillId, skill.level);
                 });
             }
 

@@ -98,7 +98,7 @@ namespace Torvibex
                 {
                     continue;
                 }
-                int index = petData.ManageSkills.FindIndex(d => d.skillID == (int)tempManageSkill.ManageSkillType);
+                int index = petData.ManageSkills.FindIndex(d => d.skillId == (int)tempManageSkill.ManageSkillType);
                 if (index == -1)
                 {
                     continue;
@@ -106,7 +106,7 @@ namespace Torvibex
                 
                 float currentProductivity = tempManageSkill.WorkSpeed *
                                             Mathf.Max(petData.CurrentMood / petData.GetMoodMax(), 0.1f) *
-                                            (1 + tempManageSkill.SkillLevelAndEfficiencyUp[petData.ManageSkills[index].skillLevel - 1])*petData.WorkSpeedCorrection;
+                                            (1 + tempManageSkill.SkillLevelAndEfficiencyUp[petData.ManageSkills[index].level - 1])*petData.WorkSpeedCorrection;
                 tempProductivity += currentProductivity;
             }
 

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using QFramework;
-using QFramework.CoreKit;
 using cfg.local;
 
 namespace Torvibex

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 namespace Torvibex
 {
-	public class SellCrate : ViewController, ICanBuiding
+	public class SellCrate : ViewController, ICanBuiding, ICanInteract, IController
 	{
 		private FSM<BuildState> mFsm = new FSM<BuildState>();
 

@@ -10,9 +10,7 @@ using QFramework;
 
 using cfg.quest;
 
-using cfg.battle;
 
-using cfg.plot;
 
 using cfg.npc;
 
@@ -658,7 +656,7 @@ namespace Torvibex
 
             {
 
-                if (questData.Status != (int)QuestStatus.Active && questData.Status != (int)QuestStatus.Completed)
+                if (questData.Status != (int)QuestStatus.Active && questData.Status != (int)QuestStatus.ReadyToTurnIn)
 
                     continue; // 只更新 Active/Completed 状态任务
 
@@ -795,7 +793,7 @@ namespace Torvibex
             if (flag)
             {
 
-                quest.Status = (int)QuestStatus.Completed;
+                quest.Status = (int)QuestStatus.ReadyToTurnIn;
 
 
             }
@@ -828,7 +826,7 @@ namespace Torvibex
 
 
 
-            if (index != -1 && playerModel.QuestDatas[index].Status == (int)QuestStatus.Completed)
+            if (index != -1 && playerModel.QuestDatas[index].Status == (int)QuestStatus.ReadyToTurnIn)
 
             {
 
@@ -958,7 +956,7 @@ namespace Torvibex
 
                 .ToList()
 
-                .Where(id => this.SendQuery(new Query_NpcFeel() { NpcID = id }).feel >= 1)
+                .Where(id => this.SendQuery(new Query_NpcFeel() { NpcID = id }).Item2 >= 1)
 
                 .ToList()
 

@@ -172,10 +172,10 @@ namespace Torvibex
 			{
 				switch (questData.Status)
 				{
-					case QuestStatus.InProgress:
+					case (int)QuestStatus.InProgress:
 						iconName = "UI_Common_TuBiao_DuiHua_WenHao";
 						break;
-					case QuestStatus.CanTurnIn:
+					case (int)QuestStatus.CanTurnIn:
 						switch (questData.GetInfoData().Type)
 						{
 							case QuestType.Main:
@@ -721,8 +721,8 @@ namespace Torvibex
 
 			if (index != -1)
 			{
-				if (playerModel.QuestDatas[index].Status == QuestStatus.InProgress ||
-					playerModel.QuestDatas[index].Status == QuestStatus.CanTurnIn)
+				if (playerModel.QuestDatas[index].Status == (int)QuestStatus.InProgress ||
+					playerModel.QuestDatas[index].Status == (int)QuestStatus.CanTurnIn)
 				{
 					id = int.Parse(p[2]);
 				}
@@ -841,7 +841,7 @@ namespace Torvibex
 					string[] p = info.OptionsValues[i].Split(',');
 					QuestData questData = Game.Interface.SendQuery(new Query_QuestData() { QuestID = p[0] });
 					if (questData != null &&
-						questData.Status == QuestStatus.Completed)
+						questData.Status == (int)QuestStatus.Completed)
 					{
 						continue;
 					}
@@ -861,7 +861,7 @@ namespace Torvibex
 					string[] p = info.OptionsValues[i].Split(',');
 					QuestData questData = Game.Interface.SendQuery(new Query_QuestData() { QuestID = p[0] });
 
-					if ((int.Parse(p[1]) == 0 && (questData == null || (questData.Status != QuestStatus.InProgress && questData.Status != QuestStatus.CanTurnIn))) ||
+					if ((int.Parse(p[1]) == 0 && (questData == null || (questData.Status != (int)QuestStatus.InProgress && questData.Status != (int)QuestStatus.CanTurnIn))) ||
 						(int.Parse(p[2]) == 0 && questData != null))
 					{
 						continue;
@@ -873,7 +873,7 @@ namespace Torvibex
 					string[] p = info.OptionsValues[i].Split(',');
 					QuestData questData = Game.Interface.SendQuery(new Query_QuestData() { QuestID = p[0] });
 
-					if (questData == null || questData.Status != QuestStatus.CanTurnIn)
+					if (questData == null || questData.Status != (int)QuestStatus.CanTurnIn)
 					{
 						continue;
 					}
@@ -1016,7 +1016,7 @@ namespace Torvibex
 					return false;
 				}
 
-				if (q.Status != QuestStatus.CanTurnIn)
+				if (q.Status != (int)QuestStatus.CanTurnIn)
 				{
 					return false;
 				}
@@ -1119,7 +1119,7 @@ namespace Torvibex
 					return false;
 				}
 
-				if (q.Status != QuestStatus.InProgress)
+				if (q.Status != (int)QuestStatus.InProgress)
 				{
 					return false;
 				}

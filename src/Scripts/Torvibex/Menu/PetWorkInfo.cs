@@ -6,7 +6,7 @@ using cfg.pet;
 
 namespace Torvibex
 {
-    public class PetWorkInfo : ViewController
+    public class PetWorkInfo : ViewController, IController
     {
         public Image img_PetIcon;
         public Image img_GenderIcon;

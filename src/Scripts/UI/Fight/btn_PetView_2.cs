@@ -1,6 +1,5 @@
 using DG.Tweening;
 using QFramework;
-using Tutorial;
 using UnityEngine;
 using UnityEngine.U2D;
 using UnityEngine.UI;

@@ -38,7 +38,7 @@ namespace Torvibex
             Player.Instance.LockPlayer(true);
             QFramework.UIKit.GetPanel<UITipsPop>()?.ClearAllInteractTips();
             Pointer.Instance.HideAllPop();
-            Game.Interface.SendCommand<Command_SetTimeSwitch>(new(){On = false});
+            Game.Interface.SendCommand<Command_SetTimeSwitch>(new Command_SetTimeSwitch(){On = false});
             btn_Back.onClick.AddListener(() =>
             {
                 CloseSelf();
@@ -81,7 +81,7 @@ namespace Torvibex
             Player.Instance.LockPlayer(false);
             QFramework.UIKit.GetPanel<UITipsPop>()?.ClearAllInteractTips();
             Pointer.Instance.HideAllPop();
-            Game.Interface.SendCommand<Command_SetTimeSwitch>(new(){On = true});
+            Game.Interface.SendCommand<Command_SetTimeSwitch>(new Command_SetTimeSwitch(){On = true});
 
             mControls.Disable();
             mControls.Dispose();

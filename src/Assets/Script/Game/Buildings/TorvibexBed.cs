@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using auto;
 using cfg.construction;
 using cfg.item;
 using cfg.pet;
-using DD.View;
 using DG.Tweening;
 using Newtonsoft.Json.Linq;
 using QFramework;
-using ResKit;
 using Spine;
 using Spine.Unity;
 using UnityEngine;
@@ -36,7 +33,7 @@ namespace Torvibex
         public PetWork PetWork;
     }
     
-    public class TorvibexBed : ViewController, ICanBuiding,IController
+    public class TorvibexBed : ViewController, ICanBuiding, ICanInteract, IController
     {
         private FSM<BuildState> mFsm = new FSM<BuildState>();
         private InteractionOptions mInteractionOptions;

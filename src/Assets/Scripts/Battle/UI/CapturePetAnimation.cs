@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using Torvibex.Event;
 using QFramework;
 using UnityEngine;
 

@@ -164,7 +164,7 @@ namespace Torvibex
             {
                 case 0:
                 {
-                    foreach (Pet petInfo in tbPet.DataList.FindAll(d => d.Show))
+                    foreach (cfg.pet.Pet petInfo in tbPet.DataList.FindAll(d => d.Show))
                     {
                         bool petLock = Game.Interface.SendQuery(new Query_GetGameStateFlag<bool>(){Key = $"{ConfigModel.Flag_PlayerModel_PetLock}_{petInfo.Id}"});
                         mHandBookCardPrefab.InstantiateWithParent(sv_HandBookCardList.content).Self(s =>
@@ -192,7 +192,7 @@ namespace Torvibex
                 case 1:
                 {
                     int unlockCount = 0;
-                    foreach (Craft foodInfo in tbCraft.DataList.FindAll(d => d.CraftType == CraftType.Recipe))
+                    foreach (cfg.craft.Craft foodInfo in tbCraft.DataList.FindAll(d => d.CraftType == CraftType.Recipe))
                     {
                         Item tempItemInfo = tbItem.DataList.Find(d => d.Id.Equals(foodInfo.Id));
                         bool itemLock = Game.Interface.SendQuery(new Query_GetGameStateFlag<bool>(){Key = $"{ConfigModel.Flag_PlayerModel_ItemLock}_{foodInfo.Id}"});

@@ -5,7 +5,6 @@ using QFramework;
 using UnityEngine.UI;
 using cfg.npc;
 using System.Linq;
-using CalcUtilityAI;
 using cfg.pet;
 using DG.Tweening;
 using Random = UnityEngine.Random;

@@ -1,7 +1,6 @@
 using QFramework;
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
 using Torvibex;
 
 namespace Torvibex

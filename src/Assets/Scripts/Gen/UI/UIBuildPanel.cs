@@ -4,7 +4,6 @@ using Torvibex;
 using UnityEngine.UI;
 using DG.Tweening;
 using System.Collections.Generic;
-using TMPro;
 using System;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;

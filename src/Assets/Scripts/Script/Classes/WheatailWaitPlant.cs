@@ -11,7 +11,7 @@ using UnityEngine.UI;
 
 namespace Torvibex
 {
-	public class WheatailWaitPlant : ViewController, ICanInteract
+	public class WheatailWaitPlant : ViewController, ICanInteract, IController
 	{
 		private             InteractionOptions     mInteractionOptions;
 		private             FSM<FarmPhaseType>     mFarmFsm;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using QFramework;
-using Slime.CaptureTarget;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

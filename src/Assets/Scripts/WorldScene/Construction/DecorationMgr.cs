@@ -1,5 +1,4 @@
 using QFramework;
-using Unity.VisualScripting;
 using UnityEngine;
 
 namespace Torvibex

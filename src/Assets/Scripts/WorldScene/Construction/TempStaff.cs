@@ -1,5 +1,4 @@
 using cfg.npc;
-using HotUpdate;
 using QFramework;
 using UnityEngine;
 namespace Torvibex

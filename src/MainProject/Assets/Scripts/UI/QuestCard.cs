@@ -1,4 +1,5 @@
 using QFramework;
+using cfg.quest;
 using UnityEngine;
 using UnityEngine.U2D;
 using UnityEngine.UI;

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 namespace Torvibex
 {
-    public class PetWork : ViewController, ICanInteract
+    public class PetWork : ViewController, ICanInteract, IController
     {
         public Pet mPet;
         FSM<PetWorkState> mWorkFsm;

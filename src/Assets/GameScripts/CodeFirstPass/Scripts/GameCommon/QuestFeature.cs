@@ -1,4 +1,3 @@
-using GameFramework.Event;
 using QFramework;
 using UnityEngine;
 

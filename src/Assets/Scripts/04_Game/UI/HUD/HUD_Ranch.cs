@@ -6,11 +6,10 @@ using DG.Tweening;
 using cfg;
 using UnityEngine.UI;
 using cfg.pet;
-using cfg.scene;
 
 namespace Torvibex
 {
-    public class Ranch : ViewController, ICanBuiding, ICanInteract, ICanFarm
+    public class Ranch : ViewController, ICanBuiding, ICanInteract, ICanFarm, IController
     {
         InteractionOptions mInteractionOptions;
         UIWorkProgressPanel mWorkProgressPanel;
@@ -71,7 +70,7 @@ namespace Torvibex
         {
             ResLoader resLoader = ResLoader.Allocate();
             this.GetSystem<FarmSystem>().CleanUpInvalidFarmData();
-            List<farm.Farm> farmInfos = this.GetModel<ConfigModel>().GetTable().TBConstruction.DataMap[ConfigInfoID].FarmIdList_Ref;
+            List<cfg.farm.Farm> farmInfos = this.GetModel<ConfigModel>().GetTable().TBConstruction.DataMap[ConfigInfoID].FarmIdList_Ref;
             this.Pet.DestroyChildren();
             var petFarm = resLoader.LoadSync<GameObject>("PetFarm");
             this.GetSystem<PetSystem>().GetAllPetData(LocationStatus.InBreed, "", mConstructionData.ID, out var result);

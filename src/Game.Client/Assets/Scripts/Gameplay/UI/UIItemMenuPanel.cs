@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.InputSystem;
 using cfg;
-using cfg.player;
 using DG.Tweening;
 using UnityEngine.U2D;
 using cfg.item;

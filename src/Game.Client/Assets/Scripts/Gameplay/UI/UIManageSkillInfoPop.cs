@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.InputSystem;
 using cfg;
-using cfg.player;
 using cfg.pet;
 using DG.Tweening;
 using UnityEngine.U2D;

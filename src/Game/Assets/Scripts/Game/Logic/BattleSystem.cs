@@ -1,6 +1,5 @@
 using QFramework;
 using System.Collections.Generic;
-using Unity.Mathematics;
 using UnityEngine;
 
 namespace Torvibex
@@ -51,7 +50,7 @@ namespace Torvibex
             }
             else
             {
-                int tmpEnemyEncounterRecord = Architecture<Game>.Interface.SendQuery<int>(new Query_GetGameStateFlag<int>() { Key = ConfigModel.Flag_PlayerModel_EnemyEncounterRecord });
+                int tmpEnemyEncounterRecord = Architecture<Game>.Interface.SendQuery<int>(new Query_GetGameStateFlag<int>() { Key = $"{ConfigModel.Flag_PlayerModel_EnemyEncounterRecord}_{EnemyEncounterID}" });
                 if (tmpEnemyEncounterRecord == 0)
                 {
                     tmpCanBattle = true;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using QFramework;
-using Unity.Mathematics;
 using UnityEngine;
 
 namespace Torvibex

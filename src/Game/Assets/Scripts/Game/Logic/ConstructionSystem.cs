@@ -1,5 +1,4 @@
 using QFramework;
-using UnityEngine.Assertions;
 
 namespace Torvibex
 {

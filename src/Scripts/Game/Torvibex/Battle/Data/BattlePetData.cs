@@ -103,7 +103,7 @@ namespace Torvibex
         /// 获取宝可梦信息数据（配置表中的方法，在战斗实体类中可以直接访问）
         /// </summary>
         /// <returns></returns>
-        public Pet GetInfoData()
+        public cfg.pet.Pet GetInfoData()
         {
             return Architecture<Game>.Interface.GetModel<ConfigModel>().GetTable().TBPet.DataMap[ConfigID];
         }
@@ -148,7 +148,7 @@ namespace Torvibex
         // 学习技能    
         public void LearnSkill()
         {
-            Pet info = GetInfoData();
+            cfg.pet.Pet info = GetInfoData();
 
             // 查找当前等级可学习的技能
             int index = info.BattleSkill.FindIndex(d => d.Level == this.Level);

@@ -280,7 +280,7 @@ namespace Torvibex
 			}
 			
 			
-			ItemExchange[] expendItems = this.GetModel<ConfigModel>().GetTable().TBConstruction.DataList.Find(d=>d.Id == ConfigInfoID ).ExpendItem;
+			var expendItems = this.GetModel<ConfigModel>().GetTable().TBConstruction.DataList.Find(d=>d.Id == ConfigInfoID ).ExpendItem;
 			
 			foreach (ItemExchange item in expendItems)
 			{

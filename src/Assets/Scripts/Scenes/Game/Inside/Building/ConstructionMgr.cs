@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Unity.VisualScripting;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using QFramework;
-using UnityEngine.InputSystem.Interactions;
 
 namespace Torvibex
 {

@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace Torvibex
 {
-    public class UseSkillBattleAction : IBattleAction
+    public class UseSkillBattleAction : IBattleAction, IController
     {
         /// <summary>
         /// ID
@@ -425,5 +425,7 @@ namespace Torvibex
                 }
             }
         }
+
+        IArchitecture IBelongToArchitecture.GetArchitecture() => Game.Interface;
     }
 }

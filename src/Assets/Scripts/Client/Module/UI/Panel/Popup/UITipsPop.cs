@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using QFramework;
+using cfg.quest;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.U2D;
@@ -51,7 +52,7 @@ namespace Torvibex
             POPTakeItemResetTime = 0.15f;
             TypeEventSystem.Global.Register<QuestUpdateEvent>(eventData => {
                 QuestData questData = Game.Interface.SendQuery(new Query_QuestData { QuestID = eventData.Data.ID });
-                if (questData != null && questData.Status == QuestStatus.Completed)
+                if (questData != null && questData.Status == (int)QuestStatus.Completed)
                 {
                     {
                         GameObject TakeItemTips = 

@@ -78,7 +78,7 @@ namespace Torvibex
                 {
                     mManageSkillIconPrefab.InstantiateWithParent(ManageSkill).Self(s =>
                     {
-                        s.GetComponent<img_ManageSkillIcon>().Init(skill.Type, skill.Level);
+                        s.GetComponent<img_ManageSkillIcon>().Init(skill.skillId, skill.level);
                     });
                 }
             }

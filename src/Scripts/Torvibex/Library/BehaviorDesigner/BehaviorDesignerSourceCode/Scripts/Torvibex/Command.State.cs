@@ -1,21 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Bear.Engine;
 using cfg.construction;
-using cfg.container;
 using cfg.craft;
-using cfg.location;
 using cfg.score;
-using Cysharp.Threading.Tasks;
-using DialogueEditor;
 using Torvibex;
-using GameSDK;
 using QFramework;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using static UnityEngine.RuleTile.TilingRuleOutput;
 
 
 namespace Torvibex

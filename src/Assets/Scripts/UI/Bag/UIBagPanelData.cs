@@ -1,0 +1,8 @@
+using QFramework;
+
+namespace Torvibex
+{
+	public class UIBagPanelData : UIPanelData
+	{
+	}
+}

@@ -1,0 +1,111 @@
+// Stand-in for Unity prefab assets: a prefab is built by name from the game's component class of that name, written from the game's calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Get(name) returns a cached prefab asset (no messages): a GameObject of that name carrying the component class of that
+    /// simple name (game assemblies first), whose public / [SerializeField] Component and GameObject fields are filled with blank
+    /// children of the field's name (recursively for game components). No such class: an empty GameObject.
+    /// Objects of a prefab are views: GetComponent(InChildren) of an engine component they lack adds a blank one, and
+    /// Transform.Find of a child they lack adds a blank child of that name.
+    /// </summary>
+    public static class PrefabFactory
+    {
+        const int MaxDepth = 3;
+        static readonly Dictionary<string, GameObject> sCache = new Dictionary<string, GameObject>();
+        static readonly Dictionary<string, Type> sTypes = new Dictionary<string, Type>();
+
+        public static GameObject Get(string name)
+        {
+            if (string.IsNullOrEmpty(name)) return null;
+            if (sCache.TryGetValue(name, out var go) && go != null) return go;
+            bool old = Engine.sBuildingAsset;
+            Engine.sBuildingAsset = true;
+            try
+            {
+                go = new GameObject(name) { mView = true };
+                var type = FindType(name);
+                if (type != null) Fill(go.AddComponent(type), 0);
+            }
+            finally { Engine.sBuildingAsset = old; }
+            return sCache[name] = go;
+        }
+
+        internal static void Clear() => sCache.Clear();
+
+        /// <summary>The concrete Component class of that simple name: game assemblies first, then the stand-ins.</summary>
+        internal static Type FindType(string name)
+        {
+            if (sTypes.TryGetValue(name, out var found) && found != null) return found;
+            var stubs = typeof(Object).Assembly;
+            Type engineType = null;
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (asm.IsDynamic) continue;
+                Type[] types;
+                try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
+                foreach (var t in types)
+                    if (t != null && t.Name == name && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters)
+                    {
+                        if (asm != stubs) return sTypes[name] = t;
+                        engineType = t;
+                    }
+            }
+            return sTypes[name] = engineType;
+        }
+
+        static void Fill(Component c, int depth)
+        {
+            var stubs = typeof(Object).Assembly;
+            for (var t = c.GetType(); t != null && t.Assembly != stubs; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
+                    var ft = f.FieldType;
+                    var v = f.GetValue(c);
+                    var name = f.Name[0] == '<' ? f.Name.Substring(1, f.Name.IndexOf('>') - 1) : f.Name; // [field: SerializeField] property
+                    if (v is Object o ? o != null : v != null) continue;
+                    if (ft == typeof(GameObject)) f.SetValue(c, Child(c, name));
+                    else if (typeof(Component).IsAssignableFrom(ft))
+                    {
+                        if (ft.IsAbstract || ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour) || ft.ContainsGenericParameters) continue;
+                        bool game = ft.Assembly != stubs;
+                        if (game && depth >= MaxDepth) continue;
+                        var child = Child(c, name);
+                        var comp = typeof(Transform).IsAssignableFrom(ft) ? child.transform : child.AddComponent(ft);
+                        if (game) Fill(comp, depth + 1);
+                        f.SetValue(c, comp);
+                    }
+                    else SetDefault(c, f);
+                }
+        }
+
+        /// <summary>What Unity's serializer leaves in an asset's fields: "" for strings, empty lists/arrays, [Serializable] class instances.</summary>
+        internal static void FillDefaults(object target)
+        {
+            for (var t = target.GetType(); t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false))
+                        && f.GetValue(target) == null)
+                        SetDefault(target, f);
+        }
+
+        static void SetDefault(object target, FieldInfo f)
+        {
+            var ft = f.FieldType;
+            if (ft == typeof(string)) f.SetValue(target, "");
+            else if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+            else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
+            else if (ft.IsClass && (ft.Attributes & TypeAttributes.Serializable) != 0 && !ft.IsAbstract && !typeof(Object).IsAssignableFrom(ft)
+                     && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(IDictionary).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                f.SetValue(target, Activator.CreateInstance(ft));
+        }
+
+        static GameObject Child(Component owner, string name) => Engine.BlankChild(owner.transform, name);
+    }
+}
