@@ -78,8 +78,9 @@ while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
             Frames(0.2f);
             break;
         case "type":
-            var field = EventSystem.current?.currentSelectedGameObject?.GetComponent<InputField>()
-                ?? Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(o => o.activeInHierarchy).Select(o => o.GetComponent<InputField>()).FirstOrDefault(x => x != null);
+            var selected = EventSystem.current?.currentSelectedGameObject;
+            var field = Object.FindObjectsOfType<InputField>().Where(f => f.gameObject.activeInHierarchy)
+                .OrderBy(f => f.gameObject == selected ? 0 : 1).FirstOrDefault();
             if (field == null) Console.WriteLine("[host] no input field to type into");
             else { field.text = arg; field.onSubmit?.Invoke(arg); field.onEndEdit?.Invoke(arg); }
             Frames(0.2f);

@@ -14,7 +14,7 @@ namespace Torvibex.Tests
             Assert.True(tables.TbItem.DataMap.ContainsKey(10055));
             Assert.True(tables.TBPet.DataMap.ContainsKey(10026));
             Assert.True(tables.TBConstruction.DataMap.ContainsKey(10000001));
-            Assert.Equal(tables.TBAudio.DataMap[10000].Id, 10000);
+            Assert.Equal(10000, tables.TBAudio.DataMap[10000].Id);
         }
 
         [Fact]

@@ -30,6 +30,11 @@ namespace UnityEngine
                 go = new GameObject(name) { mView = true };
                 var type = FindType(name);
                 if (type != null) Fill(go.AddComponent(type), 0);
+                // components the prefab holds beside those its fields name: Resources/Prefabs/<name>.json {"child": ["Type", ...]}
+                if (Resources.ReadText("Prefabs/" + name) is string extra)
+                    foreach (var part in Newtonsoft.Json.Linq.JObject.Parse(extra).Properties())
+                        foreach (var typeName in part.Value)
+                            Fill((part.Name == "" ? go.transform : go.transform.Find(part.Name)).gameObject.AddComponent(FindType((string)typeName)), 0);
             }
             finally { Engine.sBuildingAsset = old; }
             return sCache[name] = go;
