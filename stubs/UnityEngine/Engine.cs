@@ -31,6 +31,7 @@ namespace UnityEngine
         /// <summary>Runs one frame: PreUpdate, Start, FixedUpdate, physics, Update, Invoke, coroutines, LateUpdate, 2D triggers, destroys, PostFrame.</summary>
         public static void Step(float deltaTime)
         {
+            System.Threading.SynchronizationContext.SetSynchronizationContext(sContext);
             FrameCount++;
             Time.unscaledDeltaTime = deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
@@ -43,6 +44,7 @@ namespace UnityEngine
             Broadcast("Update");
             RunInvokes();
             RunCoroutines(false);
+            sContext.Run();
             Broadcast("LateUpdate");
             Guard(Physics2D.UpdateTriggers);
             RunCoroutines(true);
@@ -52,6 +54,24 @@ namespace UnityEngine
             Guard(PlayerPrefs.Flush);
             Fire(PostFrame);
         }
+
+        /// <summary>The main thread's context, as Unity's: awaited continuations (and async void exceptions) run inside Step.</summary>
+        sealed class FrameContext : System.Threading.SynchronizationContext
+        {
+            readonly Queue<(System.Threading.SendOrPostCallback, object)> mQueue = new Queue<(System.Threading.SendOrPostCallback, object)>();
+            public override void Post(System.Threading.SendOrPostCallback d, object state) { lock (mQueue) mQueue.Enqueue((d, state)); }
+            public override void Send(System.Threading.SendOrPostCallback d, object state) => d(state);
+            internal void Run()
+            {
+                for (int n = 0; n < 1000; n++)
+                {
+                    (System.Threading.SendOrPostCallback d, object state) item;
+                    lock (mQueue) { if (mQueue.Count == 0) return; item = mQueue.Dequeue(); }
+                    Guard(() => item.d(item.state));
+                }
+            }
+        }
+        static readonly FrameContext sContext = new FrameContext();
 
         /// <summary>Destroys every object (with OnDisable/OnDestroy) and clears the engine's static state.</summary>
         public static void Reset()

@@ -30,11 +30,17 @@ namespace UnityEngine
                 go = new GameObject(name) { mView = true };
                 var type = FindType(name);
                 if (type != null) Fill(go.AddComponent(type), 0);
-                // components the prefab holds beside those its fields name: Resources/Prefabs/<name>.json {"child": ["Type", ...]}
+                // components the prefab holds beside those its fields name: Resources/Prefabs/<name>.json
+                // {"child": ["Type", {"type": "Type", "field": value}, ...]} ("" = the prefab's own object)
                 if (Resources.ReadText("Prefabs/" + name) is string extra)
                     foreach (var part in Newtonsoft.Json.Linq.JObject.Parse(extra).Properties())
-                        foreach (var typeName in part.Value)
-                            Fill((part.Name == "" ? go.transform : go.transform.Find(part.Name)).gameObject.AddComponent(FindType((string)typeName)), 0);
+                        foreach (var entry in part.Value)
+                        {
+                            var holder = (part.Name == "" ? go.transform : go.transform.Find(part.Name)).gameObject;
+                            var comp = holder.AddComponent(FindType(entry.Type == Newtonsoft.Json.Linq.JTokenType.String ? (string)entry : (string)entry["type"]));
+                            Fill(comp, 0);
+                            if (entry is Newtonsoft.Json.Linq.JObject fields) Newtonsoft.Json.JsonConvert.PopulateObject(fields.ToString(), comp);
+                        }
             }
             finally { Engine.sBuildingAsset = old; }
             return sCache[name] = go;

@@ -11,9 +11,21 @@ namespace UnityEngine.Playables
 		public PlayState state { get; private set; }
 		public event Action<PlayableDirector> played, stopped;
 
+		public bool playOnAwake = true;
+		/// <summary>The timeline's signal at its end: the method of that name on the director's object is called (Unity: a SignalReceiver's reaction).</summary>
+		public string endSignal;
+
 		public void Play() { state = PlayState.Playing; played?.Invoke(this); }
 		public void Pause() { state = PlayState.Paused; }
-		public void Stop() { state = PlayState.Paused; time = 0; stopped?.Invoke(this); }
+		public void Stop()
+		{
+			state = PlayState.Paused; time = 0; stopped?.Invoke(this);
+			if (!string.IsNullOrEmpty(endSignal))
+				foreach (var mb in GetComponents<MonoBehaviour>())
+					mb.GetType().GetMethod(endSignal, Type.EmptyTypes)?.Invoke(mb, null);
+		}
+
+		private void Start() { if (playOnAwake) Play(); }
 
 		private void Update()
 		{

@@ -122,7 +122,8 @@ namespace Torvibex
 		{
 			var tilemapSystem = this.GetSystem<TilemapSystem>();
 			tilemapSystem.GetBaseTileData(tilemapSystem.GetPositionMaxLayer(cell.x, cell.y), cell.x, cell.y, out TileData data);
-			return data == null ? "" : GetTileName(data);
+			// 没有地块数据的格子是平地
+			return data == null ? ConfigModel.BaseTileName_Ground : GetTileName(data);
 		}
 
 		// 白名单为空表示不限制
