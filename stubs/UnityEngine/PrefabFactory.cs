@@ -87,8 +87,9 @@ namespace UnityEngine
                         if (ft.IsAbstract || ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour) || ft.ContainsGenericParameters) continue;
                         bool game = ft.Assembly != stubs;
                         if (game && depth >= MaxDepth) continue;
-                        var child = Child(c, name);
-                        var comp = typeof(Transform).IsAssignableFrom(ft) ? child.transform : child.AddComponent(ft);
+                        // Self<Type> fields name the prefab object's own components (QFramework's code-gen convention)
+                        var child = name.StartsWith("Self") ? c.gameObject : Child(c, name);
+                        var comp = typeof(Transform).IsAssignableFrom(ft) ? child.transform : child.GetComponent(ft) ?? child.AddComponent(ft);
                         if (game) Fill(comp, depth + 1);
                         f.SetValue(c, comp);
                     }
