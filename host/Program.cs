@@ -21,10 +21,28 @@ void Frames(float seconds)
 
 GameObject Find(string path)
 {
-    var found = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(o => o.activeInHierarchy && PathOf(o).EndsWith(path))
+    var found = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(o => o.activeInHierarchy && Matches(PathOf(o), path))
         .OrderBy(o => PathOf(o).Length).FirstOrDefault();
     if (found == null) Console.WriteLine($"[host] nothing active at '{path}'");
     return found;
+}
+
+float Seconds(string text)
+{
+    if (float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var s)) return s;
+    Console.WriteLine($"[host] '{text}' is not a number of seconds");
+    return 0;
+}
+
+// "A/B/C" names the object C under B under A, at any depth between them (e.g. UISettingPanel/Option_Save)
+bool Matches(string full, string path)
+{
+    var have = full.Split('/');
+    var want = path.Split('/', StringSplitOptions.RemoveEmptyEntries);
+    int i = want.Length - 1;
+    if (i < 0 || have[^1] != want[i]) return false;
+    for (int j = have.Length - 2; j >= 0 && i > 0; j--) if (have[j] == want[i - 1]) i--;
+    return i == 0;
 }
 
 string PathOf(GameObject o) => o.transform.parent == null ? "/" + o.name : PathOf(o.transform.parent.gameObject) + "/" + o.name;
@@ -39,7 +57,9 @@ void Show(GameObject o, int depth, StringBuilder sb)
             case Slider s: sb.Append(" value=").Append(s.value.ToString(CultureInfo.InvariantCulture)); break;
             case Toggle g: sb.Append(g.isOn ? " [x]" : " [ ]"); break;
             case InputField f: sb.Append(" input=\"").Append(f.text).Append('"'); break;
+            case Dropdown d when d.options.Count > 0: sb.Append(" [").Append(d.options[d.value].text).Append(" v]"); break;
             case Button b when !b.interactable: sb.Append(" (disabled)"); break;
+            case CanvasGroup g when g.alpha < 1: sb.Append(" alpha=").Append(g.alpha.ToString("0.##", CultureInfo.InvariantCulture)); break;
         }
     sb.AppendLine();
     foreach (Transform child in o.transform)
@@ -72,21 +92,18 @@ while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
             break;
         case "key":
             var k = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (k.Length == 0) { Console.WriteLine("[host] key needs a key name"); break; }
             HostInput.SetKey(k[0], true);
-            Frames(k.Length > 1 ? float.Parse(k[1], CultureInfo.InvariantCulture) : Dt);
+            Frames(k.Length > 1 ? Seconds(k[1]) : Dt);
             HostInput.SetKey(k[0], false);
             Frames(0.2f);
             break;
         case "type":
-            var selected = EventSystem.current?.currentSelectedGameObject;
-            var field = Object.FindObjectsOfType<InputField>().Where(f => f.gameObject.activeInHierarchy)
-                .OrderBy(f => f.gameObject == selected ? 0 : 1).FirstOrDefault();
-            if (field == null) Console.WriteLine("[host] no input field to type into");
-            else { field.text = arg; field.onSubmit?.Invoke(arg); field.onEndEdit?.Invoke(arg); }
+            if (!HostPointer.Type(arg)) Console.WriteLine("[host] no input field to type into");
             Frames(0.2f);
             break;
         case "wait":
-            Frames(float.Parse(arg, CultureInfo.InvariantCulture));
+            Frames(Seconds(arg));
             break;
         case "show":
             if (Find(arg) is GameObject shown) { var sb = new StringBuilder(); Show(shown, 0, sb); Console.Write(sb); }

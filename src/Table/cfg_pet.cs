@@ -121,8 +121,8 @@ public enum ConditionsType
     Healthy = 0,
     Poison = 1,
     Blind = 9,
-    Confusion = 10,
-    Frozen = 11,
+    Confusion = Dizzy,
+    Frozen = Cursed,
     Heavy = 12,
 }
 

@@ -327,6 +327,7 @@ namespace UnityEngine
             {
                 var all = new List<GameObject>();
                 Collect(go, all);
+                foreach (var g in all) if (g.InScene) Physics2D.Leave(g);
                 foreach (var g in all)
                     if (g.InScene) foreach (var c in g.mComponents.ToArray()) Deactivate(c);
                 foreach (var g in all)

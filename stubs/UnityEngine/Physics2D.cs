@@ -113,6 +113,13 @@ namespace UnityEngine
             sContacts = now;
         }
 
+        /// <summary>A collider that goes away sends its exits while it still exists, as Unity does.</summary>
+        internal static void Leave(GameObject go)
+        {
+            foreach (var p in new List<(Collider2D, Collider2D)>(sContacts))
+                if (p.Item1.gameObject == go || p.Item2.gameObject == go) { sContacts.Remove(p); Notify(p, "Exit"); }
+        }
+
         static (Collider2D, Collider2D) Key(Collider2D a, Collider2D b) => a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
 
         static void Notify((Collider2D a, Collider2D b) p, string phase)

@@ -31,16 +31,40 @@ namespace UnityEngine
                 var type = FindType(name);
                 if (type != null) Fill(go.AddComponent(type), 0);
                 // components the prefab holds beside those its fields name: Resources/Prefabs/<name>.json
-                // {"child": ["Type", {"type": "Type", "field": value}, ...]} ("" = the prefab's own object)
-                if (Resources.ReadText("Prefabs/" + name) is string extra)
+                // {"child": ["Type", {"type": "Type", "field": value}, {"parent": "child path", "active": false}, ...]} ("" = the prefab's own object; a Type it already
+                // holds gets the values; a value "/path" for an object field = the prefab's object at that path, "/" its root)
+                // prefabs named by data plus suffixes (Effect_Conditions_Target_Burnt_1) share the description of a prefix
+                var desc = Resources.ReadText("Prefabs/" + name);
+                for (var n = name; desc == null && type == null && n.LastIndexOf('_') > 0;) desc = Resources.ReadText("Prefabs/" + (n = n.Substring(0, n.LastIndexOf('_'))));
+                if (desc is string extra)
                     foreach (var part in Newtonsoft.Json.Linq.JObject.Parse(extra).Properties())
+                    {
+                        var holder = (part.Name == "" ? go.transform : go.transform.Find(part.Name)).gameObject;
                         foreach (var entry in part.Value)
                         {
-                            var holder = (part.Name == "" ? go.transform : go.transform.Find(part.Name)).gameObject;
-                            var comp = holder.AddComponent(FindType(entry.Type == Newtonsoft.Json.Linq.JTokenType.String ? (string)entry : (string)entry["type"]));
+                            if (entry is Newtonsoft.Json.Linq.JObject state && state["type"] == null) // {"parent": "child path", "active": false}
+                            {
+                                if (state["parent"] != null) holder.transform.SetParent(go.transform.Find((string)state["parent"]), false);
+                                if (state["active"] != null) holder.SetActive((bool)state["active"]);
+                                continue;
+                            }
+                            var ct = FindType(entry.Type == Newtonsoft.Json.Linq.JTokenType.String ? (string)entry : (string)entry["type"]);
+                            var comp = Array.Find(holder.GetComponents<Component>(), x => x.GetType() == ct) ?? holder.AddComponent(ct);
                             Fill(comp, 0);
-                            if (entry is Newtonsoft.Json.Linq.JObject fields) Newtonsoft.Json.JsonConvert.PopulateObject(fields.ToString(), comp);
+                            if (entry is Newtonsoft.Json.Linq.JObject fields)
+                            {
+                                foreach (var p in new List<Newtonsoft.Json.Linq.JProperty>(fields.Properties()))
+                                    if (p.Value.Type == Newtonsoft.Json.Linq.JTokenType.String && ((string)p.Value).StartsWith("/")
+                                        && ct.GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) is FieldInfo f)
+                                    {
+                                        var at = (string)p.Value == "/" ? go.transform : go.transform.Find(((string)p.Value).Substring(1));
+                                        f.SetValue(comp, f.FieldType == typeof(GameObject) ? at.gameObject : (object)at.GetComponent(f.FieldType));
+                                        p.Remove();
+                                    }
+                                Newtonsoft.Json.JsonConvert.PopulateObject(fields.ToString(), comp);
+                            }
                         }
+                    }
             }
             finally { Engine.sBuildingAsset = old; }
             return sCache[name] = go;

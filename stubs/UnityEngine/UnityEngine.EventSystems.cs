@@ -105,7 +105,9 @@ namespace UnityEngine.EventSystems
 			var data = NewData(to ?? from, PointerEventData.InputButton.Left);
 			data.pointerDrag = Handler<IDragHandler>(from) ?? from;
 			Send<IBeginDragHandler>(data.pointerDrag, h => h.OnBeginDrag(data));
-			Send<IDragHandler>(data.pointerDrag, h => h.OnDrag(data));
+			// the pointer moves to `to` in small steps, one OnDrag each (as Unity sends while the mouse moves)
+			Vector3 at = from.transform.position, end = to != null ? to.transform.position : at;
+			do { at = Vector3.MoveTowards(at, end, 10f); data.position = (Vector2)at; Send<IDragHandler>(data.pointerDrag, h => h.OnDrag(data)); } while (at != end);
 			if (to != null) Send<IDropHandler>(to, h => h.OnDrop(data));
 			Send<IEndDragHandler>(data.pointerDrag, h => h.OnEndDrag(data));
 		}

@@ -134,7 +134,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Dropdown : Selectable
+	public class Dropdown : Selectable, IPointerClickHandler
 	{
 		public class OptionData
 		{
@@ -161,6 +161,19 @@ namespace UnityEngine.UI
 		public void ClearOptions() { options.Clear(); mValue = 0; }
 		public void AddOptions(List<string> names) { foreach (var n in names) options.Add(new OptionData(n)); }
 		public void RefreshShownValue() { }
+
+		/// <summary>A click opens (or closes) the list, as Unity's: a child "Dropdown List" with an "Item i: text" button per option; clicking one picks it.</summary>
+		public void OnPointerClick(PointerEventData eventData)
+		{
+			if (!CanUse(eventData)) return;
+			foreach (Transform open in transform) if (open.name == "Dropdown List") { Destroy(open.gameObject); return; }
+			var list = BlankChild(this, "Dropdown List");
+			for (int i = 0; i < options.Count; i++)
+			{
+				int index = i;
+				BlankChild(list, $"Item {i}: {options[i].text}").gameObject.AddComponent<Button>().onClick.AddListener(() => { value = index; Destroy(list.gameObject); });
+			}
+		}
 	}
 
 	public class ScrollRect : MonoBehaviour, IScrollHandler
@@ -177,7 +190,23 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class LayoutGroup : MonoBehaviour { }
+	/// <summary>While enabled, places its active children one after another each frame: left to right, or top to bottom (Vertical).</summary>
+	public class LayoutGroup : MonoBehaviour
+	{
+		protected bool mVertical;
+		void LateUpdate()
+		{
+			float at = 0;
+			foreach (RectTransform c in transform)
+				if (c.gameObject.activeSelf)
+				{
+					c.anchoredPosition = mVertical ? new Vector2(0, -at) : new Vector2(at, 0);
+					at += mVertical ? c.sizeDelta.y : c.sizeDelta.x;
+				}
+		}
+	}
+	public class HorizontalLayoutGroup : LayoutGroup { }
+	public class VerticalLayoutGroup : LayoutGroup { public VerticalLayoutGroup() { mVertical = true; } }
 
 	public static class LayoutRebuilder
 	{

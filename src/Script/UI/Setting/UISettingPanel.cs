@@ -298,7 +298,7 @@ namespace Torvibex
 			var resolutions = new List<Resolution>();
 			foreach (var res in Screen.resolutions)
 			{
-				if (Mathf.Abs((float)res.width / res.height - 1.7777777f) < 0.0000001f && res.width % 640 == 0 && res.height % 360 == 0 && !resolutions.Exists(r => r.width == res.width && r.height == res.height))
+				if (Mathf.Abs((float)res.width / res.height - 1.7777777f) < 0.00001f && res.width % 640 == 0 && res.height % 360 == 0 && !resolutions.Exists(r => r.width == res.width && r.height == res.height))
 				{
 					resolutions.Add(res);
 				}

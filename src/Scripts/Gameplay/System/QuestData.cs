@@ -63,7 +63,7 @@ namespace Torvibex
 
     public class QuestUpdateEvent
     {
-        public QuestData Data;
+        public QuestData Data = new QuestData();
         public bool IsNew;
     }
 }

@@ -359,7 +359,7 @@ namespace Torvibex
 									InventoryItemData = inventoryItemData,
 									Count = 1,
 									EffectStr = index != -1 ? npcGift.GiftEffect[index].EffectStr : "",
-									NpcID = dialogueInfo.Speaker[mCurDialogueTextIndex]
+									NpcID = npcID
 								});
 							},
 							ExitAction = () =>

@@ -539,6 +539,7 @@ namespace Torvibex
             }
 
 
+            this.SendCommand(new Command_IncrementStateFlag<int>() { Flag = ConfigModel.Flag_PlayerModel_SchoolYear, Key = ConfigModel.Flag_PlayerModel_SchoolYear, DefaultValue = 1 });
 
             this.GetSystem<ScoreSystem>().UpdateScoreData(titleLevel, 1);
             TypeEventSystem.Global.Send(new SpecifiedBehaviorEvent
