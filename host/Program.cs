@@ -82,7 +82,9 @@ while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
     {
         case "click":
         case "rclick":
-            if (Find(arg) is GameObject target) HostPointer.Click(target, parts[0] == "click" ? 0 : 1);
+            int button = parts[0] == "click" ? 0 : 1;
+            if (arg == "") { HostInput.SetMouseButton(button, true); Frames(Dt); HostInput.SetMouseButton(button, false); } // on the world
+            else if (Find(arg) is GameObject target) HostPointer.Click(target, button);
             Frames(0.2f);
             break;
         case "drag":

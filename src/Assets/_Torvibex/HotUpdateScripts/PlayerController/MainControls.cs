@@ -49,7 +49,7 @@ namespace Torvibex
 			m_UI_Skip = m_UI.AddAction("Skip", binding: "<Keyboard>/space");
 			m_UI_Any = m_UI.AddAction("Any", binding: "<Keyboard>/anyKey");
 			m_UI_SwitchIPadUpDown = m_UI.AddAction("SwitchIPadUpDown", binding: "<Keyboard>/tab");
-			m_UI_WorldMap = m_UI.AddAction("WorldMap", binding: "<Keyboard>/m");
+			m_UI_WorldMap = m_UI.AddAction("WorldMap", binding: "<Mouse>/rightButton");
 
 			m_GamePlay_Direction = m_GamePlay.AddAction("Direction", InputActionType.Value);
 			m_GamePlay_Direction.AddCompositeBinding("2DVector")

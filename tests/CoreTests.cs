@@ -1,0 +1,48 @@
+using Xunit;
+
+namespace Torvibex.Tests
+{
+    /// <summary>The game's own classes that the first commit lacked: pet data rules and the behaviour tree's decorators.</summary>
+    public class CoreTests : GameTest
+    {
+        [Fact]
+        public void PetDataLevelsUpThroughItsThresholdsToTheMaximum()
+        {
+            var pets = System<PetSystem>();
+            pets.AddPetFromHelp(10026, 5);
+            var pet = pets.PetData[0];
+            Assert.Equal(125, pet.GetCurLevelThresholdExp());
+            int hp = pet.GetAttr_HP();
+
+            pet.LevelUp(pet.GetNextLevelExp() - pet.Exp - 1); // one short of 6^3
+            Assert.Equal(5, pet.Level);
+            pet.LevelUp(1 + 7 * 7 * 7 - 6 * 6 * 6); // past 6^3 and 7^3
+            Assert.Equal(7, pet.Level);
+            Assert.True(pet.GetAttr_HP() > hp);
+
+            pet.LevelUp(int.MaxValue / 2);
+            Assert.Equal(ConfigModel.Pet_MaxLevel, pet.Level);
+            int exp = pet.Exp;
+            pet.LevelUp(1000);
+            Assert.Equal(exp, pet.Exp);
+        }
+
+        [Fact]
+        public void DecoratorsShapeTheirChildsStatus()
+        {
+            static BTStatus Run(BTBuilder b) { var root = b.Build(); root.Initialize(null); return root.Tick(); }
+            Assert.Equal(BTStatus.Failure, Run(BTBuilder.Create().Inverter().Action("ok", () => BTStatus.Success)));
+            Assert.Equal(BTStatus.Running, Run(BTBuilder.Create().Inverter().Action("wait", () => BTStatus.Running)));
+            Assert.Equal(BTStatus.Success, Run(BTBuilder.Create().AlwaysSuccess().Action("no", () => BTStatus.Failure)));
+            Assert.Equal(BTStatus.Failure, Run(BTBuilder.Create().AlwaysFailure().Action("ok", () => BTStatus.Success)));
+
+            int tries = 0;
+            var untilSuccess = BTBuilder.Create().UntilSuccess().Action("third", () => ++tries == 3 ? BTStatus.Success : BTStatus.Failure).Build();
+            Assert.Equal(new[] { BTStatus.Running, BTStatus.Running, BTStatus.Success }, new[] { untilSuccess.Tick(), untilSuccess.Tick(), untilSuccess.Tick() });
+
+            tries = 0;
+            var untilFail = BTBuilder.Create().UntilFail().Action("second", () => ++tries == 2 ? BTStatus.Failure : BTStatus.Success).Build();
+            Assert.Equal(new[] { BTStatus.Running, BTStatus.Success }, new[] { untilFail.Tick(), untilFail.Tick() });
+        }
+    }
+}
