@@ -260,11 +260,16 @@ namespace Torvibex.Tests
             Assert.Equal(1, Count(10020) + Count(10006));
         }
 
-        // 51: a loss with punishment halves the coins, heals the team and returns to the room
+        // 45 + 51: a trainer's fight opens with the versus intro; lost with punishment, it halves the coins, heals the team, returns to the room
         [Fact]
         public void ALostBattleWithPunishmentHalvesTheCoins()
         {
-            Battle(10020, "add_pet 10027 1 1");
+            NewGame();
+            Console("add_pet 10027 1 1");
+            Game.Interface.SendCommand(new Command_EnterBattle { BattleID = 10020 });
+            Frames(3f);
+            Assert.Equal("Coach Flint", UIKit.GetPanel<UIBattlePrevPanel>().text_EnemyTitle.text);
+            NextTurn();
             SkipUntilOver();
             Frames(1f);
             Assert.True(InRoom);

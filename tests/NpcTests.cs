@@ -18,12 +18,25 @@ namespace Torvibex.Tests
             go.GetComponent<NPC>().NpcID = id;
             var trigger = go.AddComponent<DialogueTrigger>();
             trigger.NpcID = id;
+            trigger.InteractTips = "Talk";
             trigger.DialogueID = 100000 + (id - 10000) * 100;
+            var hit = new GameObject("InteractTrigger").AddComponent<InteractTrigger>();
+            hit.Owner = go;
+            hit.transform.SetParent(go.transform);
+            hit.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            go.transform.position = new Vector3(20 * (id - 10000), 50);
             Frames(0.1f);
             return trigger;
         }
 
-        static void Talk(DialogueTrigger npc) { npc.Interact(Player.Instance.gameObject); Settle(); }
+        /// <summary>The player stands at the NPC (its interact trigger in reach) and presses E.</summary>
+        static void Talk(DialogueTrigger npc)
+        {
+            Player.Instance.transform.position = npc.transform.position;
+            Frames(0.1f);
+            Key("e");
+            Settle();
+        }
 
         /// <summary>Frames until the text has been typed out and its options are shown (or a reply with none is done).</summary>
         static void Settle()
@@ -323,6 +336,11 @@ namespace Torvibex.Tests
             Assert.True(shop.img_WarningPrice.enabled);
             Click(shop.btn_Buy);
             Assert.False(shop.Checkout.gameObject.activeSelf);
+
+            int bag = Game.Interface.SendQuery(new Query_GetGameStateFlag<int> { Key = ConfigModel.Flag_PlayerModel_PlayerBagMaxWeight });
+            Assert.False(shop.img_WarningWeight.enabled);
+            for (int i = 0; i < 2 * bag; i++) Click(Card(shop, "Hay").btn_Add);
+            Assert.True(shop.img_WarningWeight.enabled);
         }
 
         [Fact]
@@ -440,6 +458,23 @@ namespace Torvibex.Tests
             Frames(4f);
             Assert.Null(UIKit.GetPanel<UIDailySettlementPanel>());
             Assert.Equal((16, 0), (Coins, inventory.GetInventoryCount(10006, data.ID)));
+        }
+
+        [Fact]
+        public void WalkingIntoADialogueTriggerOpensItOnce()
+        {
+            NewGame();
+            var go = new GameObject("Env_Trigger_Encounter_Dialogue");
+            go.transform.position = Player.Instance.transform.position;
+            var box = go.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(2, 2);
+            var trigger = go.AddComponent<Env_Trigger_Encounter_Dialogue>();
+            trigger.SelfBoxCollider2D = box;
+            trigger.DialogueID = 100600;
+            Settle();
+            Assert.Equal("The map shows a cross near the mine... There must be treasure!", Said);
+            Assert.False(go.activeSelf);
         }
     }
 }

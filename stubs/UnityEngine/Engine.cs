@@ -77,6 +77,7 @@ namespace UnityEngine
         public static void Reset()
         {
             Fire(Resetting);
+            Physics2D.Clear(); // all goes: no exits between the parts
             // objects made by OnDisable/OnDestroy handlers meanwhile are destroyed too, so that nothing is left half alive
             for (int guard = 0; sRoots.Count > 0 && guard < 10; guard++)
                 foreach (var go in sRoots.ToArray()) Guard(() => DestroyNow(go));

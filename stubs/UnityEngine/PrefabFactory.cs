@@ -31,7 +31,7 @@ namespace UnityEngine
                 var type = FindType(name);
                 if (type != null) Fill(go.AddComponent(type), 0);
                 // components the prefab holds beside those its fields name: Resources/Prefabs/<name>.json
-                // {"child": ["Type", {"type": "Type", "field": value}, {"parent": "child path", "active": false}, ...]} ("" = the prefab's own object; a Type it already
+                // {"child": ["Type", {"type": "Type", "field": value}, {"parent": "child path", "active": false, "layer": 11}, ...]} ("" = the prefab's own object; a Type it already
                 // holds gets the values; a value "/path" for an object field = the prefab's object at that path, "/" its root)
                 // prefabs named by data plus suffixes (Effect_Conditions_Target_Burnt_1) share the description of a prefix
                 var desc = Resources.ReadText("Prefabs/" + name);
@@ -46,6 +46,7 @@ namespace UnityEngine
                             {
                                 if (state["parent"] != null) holder.transform.SetParent(go.transform.Find((string)state["parent"]), false);
                                 if (state["active"] != null) holder.SetActive((bool)state["active"]);
+                                if (state["layer"] != null) holder.layer = (int)state["layer"];
                                 continue;
                             }
                             var ct = FindType(entry.Type == Newtonsoft.Json.Linq.JTokenType.String ? (string)entry : (string)entry["type"]);

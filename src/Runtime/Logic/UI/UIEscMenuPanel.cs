@@ -122,6 +122,7 @@ namespace Torvibex
 				this.mControls.GamePlay.Shortcut_Bag.performed += OpenBagUI;
 				this.mControls.GamePlay.Shortcut_Pet.performed += OpenPetTeamUI;
 				this.mControls.GamePlay.Shortcut_Build.performed += OpenBuildUI;
+				this.mControls.GamePlay.Shortcut_Editor.performed += OpenEditorUI;
 				this.mControls.GamePlay.Shortcut_Quest.performed += OpenQuestUI;
 				this.mControls.GamePlay.Shortcut_Map.performed += OpenMapUI;
 				this.mControls.GamePlay.Shortcut_Setting.performed += OpenSettingUI;
