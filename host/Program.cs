@@ -19,10 +19,13 @@ void Frames(float seconds)
         Engine.Step(Dt);
 }
 
+// "path#2": the second of the objects at that path (same-named siblings in order)
 GameObject Find(string path)
 {
+    int nth = path.LastIndexOf('#') is int at && at > 0 && int.TryParse(path[(at + 1)..], out var n) ? n : 1;
+    if (nth > 1 || path.EndsWith("#1")) path = path[..path.LastIndexOf('#')];
     var found = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(o => o.activeInHierarchy && Matches(PathOf(o), path))
-        .OrderBy(o => PathOf(o).Length).FirstOrDefault();
+        .OrderBy(o => PathOf(o).Length).ThenBy(o => o.transform.GetSiblingIndex()).Skip(nth - 1).FirstOrDefault();
     if (found == null) Console.WriteLine($"[host] nothing active at '{path}'");
     return found;
 }

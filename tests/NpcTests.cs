@@ -29,14 +29,15 @@ namespace Torvibex.Tests
             return trigger;
         }
 
-        /// <summary>The player stands at the NPC (its interact trigger in reach) and presses E.</summary>
-        static void Talk(DialogueTrigger npc)
+        /// <summary>The player stands at the thing (its interact trigger in reach) and presses E.</summary>
+        static void Reach(Component thing)
         {
-            Player.Instance.transform.position = npc.transform.position;
+            Player.Instance.transform.position = thing.transform.position;
             Frames(0.1f);
             Key("e");
-            Settle();
         }
+
+        static void Talk(DialogueTrigger npc) { Reach(npc); Settle(); }
 
         /// <summary>Frames until the text has been typed out and its options are shown (or a reply with none is done).</summary>
         static void Settle()
@@ -301,6 +302,9 @@ namespace Torvibex.Tests
             Assert.True(shop.btn_Buy.enabled);
             Click(shop.btn_Buy);
             Assert.True(shop.Checkout.gameObject.activeSelf);
+            Click(shop.btn_Cancel);
+            Assert.False(shop.Checkout.gameObject.activeSelf);
+            Click(shop.btn_Buy);
             int hayBefore = Count(10020);
             Click(shop.btn_Enter);
             Frames(1f);
@@ -322,10 +326,11 @@ namespace Torvibex.Tests
         }
 
         [Fact]
-        public void ShopBuyIsRefusedWhenTooDearOrEmpty()
+        public void ShopBuyIsRefusedWhenTooDearOrEmptyAndWarnsOfWeight()
         {
             NewGame();
             SetCoins(0);
+            Game.Interface.SendCommand(new Command_SetGameStateFlag<int> { Flag = ConfigModel.Flag_PlayerModel_PlayerBagMaxWeight, Key = ConfigModel.Flag_PlayerModel_PlayerBagMaxWeight, DefaultValue = 2 });
             Talk(Npc(Mira));
             Choose("Let me see your goods.");
             var shop = UIKit.GetPanel<UIShopPanel>();
@@ -337,10 +342,15 @@ namespace Torvibex.Tests
             Click(shop.btn_Buy);
             Assert.False(shop.Checkout.gameObject.activeSelf);
 
-            int bag = Game.Interface.SendQuery(new Query_GetGameStateFlag<int> { Key = ConfigModel.Flag_PlayerModel_PlayerBagMaxWeight });
             Assert.False(shop.img_WarningWeight.enabled);
-            for (int i = 0; i < 2 * bag; i++) Click(Card(shop, "Hay").btn_Add);
+            for (int i = 0; i < 3; i++) Click(Card(shop, "Hay").btn_Add);
             Assert.True(shop.img_WarningWeight.enabled);
+            Click(shop.btn_Reset);
+            Assert.Equal(("0", true), (shop.text_TotalPrice.text, shop.btn_Buy.enabled));
+            Click(shop.btn_Back);
+            Frames(1f);
+            Assert.Null(UIKit.GetPanel<UIShopPanel>());
+            Assert.Null(Dialogue);
         }
 
         [Fact]
@@ -353,9 +363,8 @@ namespace Torvibex.Tests
             data.State = (int)BuildState.Finish;
             var crate = Object.Instantiate(PrefabFactory.Get("SellCrate")).GetComponent<SellCrate>();
             crate.BuildInit(data.ID);
-            Frames(0.2f);
-            crate.Interact(Player.Instance.gameObject);
-            Frames(0.2f);
+            crate.transform.position = new Vector3(2, -30);
+            Reach(crate);
             var panel = UIKit.GetPanel<UISellCratePanel>();
             UnityEngine.EventSystems.HostPointer.Drag(panel.GetComponentsInChildren<btn_ItemSlot>().First(s => s.ContainerID != data.ID && ItemIn(s) == 10006).gameObject, null);
             Click(panel.SellCrateSlot.GetComponentsInChildren<btn_ItemSlot>()[0]);

@@ -1,4 +1,4 @@
-// Stand-in for Spine runtime (spine-csharp): skeletons carry no art; animations play on the frame clock and complete, no art events fire.
+// Stand-in for Spine runtime (spine-csharp): skeletons carry no art; animations play on the frame clock and complete; the only art event is the "Hit" of work animations.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -80,7 +80,7 @@ namespace Spine
     {
         internal object mOwner; // the component this state belongs to (a cloned component makes its own)
         private readonly List<TrackEntry> mTracks = new List<TrackEntry>();
-        public event TrackEntryEventDelegate Event; // Spine's keyed art events: none in blank art
+        public event TrackEntryEventDelegate Event; // Spine's keyed art events: only the strike ("Hit") of each Work* loop
 
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
@@ -107,7 +107,9 @@ namespace Spine
                 float before = entry.mTrackTime;
                 entry.mTrackTime += delta;
                 if (!entry.mLoop && before >= TrackEntry.Duration) continue;
-                if ((int)(entry.mTrackTime / TrackEntry.Duration) > (int)(before / TrackEntry.Duration)) entry.OnComplete();
+                if ((int)(entry.mTrackTime / TrackEntry.Duration) <= (int)(before / TrackEntry.Duration)) continue;
+                if (entry.Animation.Name.StartsWith("Work")) Event?.Invoke(entry, new Event(new EventData("Hit"))); // a tool's strike lands once a loop
+                entry.OnComplete();
             }
         }
     }
