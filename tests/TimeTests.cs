@@ -233,6 +233,7 @@ namespace Torvibex.Tests
             Stm(-100);
             Key("e", 0.5f);
             Assert.Equal(50, Coins);                               // no work done
+            Assert.Equal("我感觉有点不舒服..", Object.FindObjectOfType<QuickTalkControl>().Text.text);
             Frames(8f);
             Assert.Equal("TeachBuild", Flag<string>(ConfigModel.Flag_PlayerModel_LastRoomName));
             Assert.Equal(new Vector3(15, 3.5f, 0), Player.Instance.transform.position);
@@ -477,6 +478,7 @@ namespace Torvibex.Tests
             Frames(4f);
             Assert.Equal(1, Flag<int>($"{ConfigModel.Flag_PlayerModel_PlotSequenceRecord}_HideAndSeekIndex"));
             Assert.True(Date.TimeSwitch);                           // the player is free again
+            Assert.Equal("它好像被我吓跑了。。。", Object.FindObjectOfType<QuickTalkControl>().Text.text);
             Assert.True(Vector3.Distance(new Vector3(9, 2, 0), hiding.transform.position) < 0.5f);   // ran to the next spot
 
             new GameObject("DropMgr").AddComponent<DropMgr>();
