@@ -1,14 +1,16 @@
 using System.Linq;
 using QFramework;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Torvibex.Tests
 {
     public class BuildingTests : GameTest
     {
-        /// <summary>New game, then the room's door to the farm (an Env_Trigger_Encounter_Transfer as the scene places it) is walked into.</summary>
+        /// <summary>New game; the player walks into a door to the farm, as the room's scene places it.</summary>
         static void EnterZero()
         {
             NewGame();
@@ -52,7 +54,7 @@ namespace Torvibex.Tests
         {
             Click(UIKit.GetPanel<UIEscMenuPanel>().btn_Construction);
             var menu = UIKit.GetPanel<UIConstructionMenuPanel>();
-            foreach (Transform o in menu.Slot) { Click(o.GetComponent<UnityEngine.UI.Button>()); if (menu.text_ConstructionName.text == name) break; }
+            foreach (Transform o in menu.Slot) { Click(o.GetComponent<Button>()); if (menu.text_ConstructionName.text == name) break; }
             return menu;
         }
 
@@ -65,9 +67,10 @@ namespace Torvibex.Tests
             return all.LastOrDefault();
         }
 
+        static int Built(int id) => Game.Interface.SendQuery(new Query_ConstructionCount { ConstructionConfigID = id });
         static void Coins(int n) => Game.Interface.SendCommand(new Command_IncrementStateFlag<int> { Flag = ConfigModel.Flag_PlayerModel_Coin, Key = ConfigModel.Flag_PlayerModel_Coin, DefaultValue = n });
         static int Coin() => Game.Interface.SendQuery(new Query_GetGameStateFlag<int> { Key = ConfigModel.Flag_PlayerModel_Coin });
-        /// <summary>In the bag or on the ground (dropped items scatter and may land where the player picks them up).</summary>
+        /// <summary>In the bag or on the ground (drops scatter; the player may pick some up).</summary>
         static int Owned(int id)
         {
             System<InventorySystem>().GetContainerInventory($"{ConfigModel.ContainerDataID_Scene}_{Game.Interface.SendQuery(new Query_CurrentSceneMapID())}", out var items);
@@ -105,7 +108,7 @@ namespace Torvibex.Tests
             Key("escape");
             Assert.Same(crate, PlaceSite("Workbench")); // the crate's ground is taken: Enter keeps the preview
             Key("rightArrow"); Key("rightArrow"); Key("enter");
-            Assert.Equal(1, Game.Interface.SendQuery(new Query_ConstructionCount { ConstructionConfigID = 10001 }));
+            Assert.Equal(1, Built(10001));
         }
 
         [Fact]
@@ -113,11 +116,9 @@ namespace Torvibex.Tests
         {
             EnterZero();
             Give(10001, 5);
-            var site = PlaceSite("Workbench");
+            PlaceSite("Workbench");
             Key("q", 1f);
-            System<ConstructionSystem>().GetConstructionData(site.ID, out var left);
-            Assert.Null(left);
-            Assert.Equal(5, Owned(10001));
+            Assert.Equal((0, 5), (Built(10001), Owned(10001)));
         }
 
         /// <summary>A finished workbench at the player's cell.</summary>
@@ -157,9 +158,7 @@ namespace Torvibex.Tests
             Key("e");
             Assert.Equal("Are you sure to destroy this building?", UIKit.GetPanel<UICommonConfirmPanel>().text_Tips.text);
             Click(UIKit.GetPanel<UICommonConfirmPanel>().btn_Enter);
-            System<ConstructionSystem>().GetConstructionData(bench.ID, out var left);
-            Assert.Null(left);
-            Assert.Equal(5, Owned(10001));
+            Assert.Equal((0, 5), (Built(10001), Owned(10001)));
         }
 
         static int Pavage(int x, int y)
@@ -172,7 +171,7 @@ namespace Torvibex.Tests
         {
             Click(UIKit.GetPanel<UIEscMenuPanel>().btn_Flooring);
             var menu = UIKit.GetPanel<UIFlooringMenuPanel>();
-            Click(menu.Slot.GetChild(2).GetComponent<UnityEngine.UI.Button>());
+            Click(menu.Slot.GetChild(2).GetComponent<Button>());
             return menu;
         }
 
@@ -241,34 +240,46 @@ namespace Torvibex.Tests
             Assert.Equal((10001, 0), (Pavage(12, -2), Count(10010)));
         }
 
-        /// <summary>Job 28's path: Details on the field at (12, 0), Bloomon 10001 dragged from the team into the field's slot.</summary>
+        /// <summary>Job 28's path: Details on a field or ranch, a Bloomon 10001 dragged from the team into its first slot, the panel left.</summary>
+        static PetData Plant()
+        {
+            Key("f");
+            var panel = UIKit.GetPanel<UIPetFarmPanel>();
+            var team = panel.TeamList.GetComponentsInChildren<btn_PetSlot>();
+            Assert.All(team.Where(t => t.mData?.ConfigID == 10002), t => Assert.True(t.img_Unable.enabled)); // not farmable here
+            var slot = panel.WorkList.GetComponentInChildren<btn_PetSlot>();
+            HostPointer.Drag(team.First(t => t.mData?.ConfigID == 10001).gameObject, slot.gameObject);
+            Click(slot);
+            var pet = slot.mData;
+            Key("escape");
+            return pet;
+        }
+
+        /// <summary>Bloomon 10001 (and an unfarmable 10002) planted in the field at (12, 0).</summary>
         static PetData PlantOnTheField()
         {
             System<PetSystem>().AddPetFromHelp(10001, 5);
             System<PetSystem>().AddPetFromHelp(10002, 5);
             WalkTo(12.5f, 0.5f);
-            Key("f");
-            var panel = UIKit.GetPanel<UIPetFarmPanel>();
-            var team = panel.TeamList.GetComponentsInChildren<btn_PetSlot>();
-            var sheep = team.First(t => t.mData?.ConfigID == 10001);
-            Assert.True(team.First(t => t.mData?.ConfigID == 10002).img_Unable.enabled);
-            var field = panel.WorkList.GetComponentInChildren<btn_PetSlot>();
-            UnityEngine.EventSystems.HostPointer.Drag(sheep.gameObject, field.gameObject);
-            Click(field);
-            var pet = field.mData;
-            Key("escape");
-            return pet;
+            return Plant();
         }
 
         [Fact]
-        public void ABloomonIsPlantedInTheField()
+        public void BloomonArePlantedInTheFieldAndInARanch()
         {
             EnterZero();
             var pet = PlantOnTheField();
             Assert.Equal((10001, LocationStatus.InBreed), (pet.ConfigID, (LocationStatus)pet.Status));
             System<FarmSystem>().GetFarmData(pet.ID, out var farm);
             Assert.Equal(10001, farm.FarmID);
-            Assert.Single(Object.FindObjectsOfType<PetFarm>());
+            WalkTo(16f, -5f);
+            Give(10001, 10);
+            var ranch = PlaceSite("Ranch");
+            Key("e", 11f);
+            StepOffAndBack();
+            System<PetSystem>().AddPetFromHelp(10001, 5);
+            Assert.Equal(ranch.ID, Plant().FarmKeyID);
+            Assert.Equal(2, Object.FindObjectsOfType<PetFarm>().Length);
         }
 
         [Fact]
@@ -295,7 +306,7 @@ namespace Torvibex.Tests
         {
             Key("e");
             var panel = UIKit.GetPanel<UICraftPanel>();
-            foreach (Transform o in panel.CraftSlot) { Click(o.GetComponent<UnityEngine.UI.Button>()); if (panel.text_ItemName.text == item) break; }
+            foreach (Transform o in panel.CraftSlot) { Click(o.GetComponent<Button>()); if (panel.text_ItemName.text == item) break; }
             return panel;
         }
 
@@ -371,11 +382,12 @@ namespace Torvibex.Tests
             Assert.Equal(6, Object.FindObjectsOfType<CollectionItem>().Length);
             WalkTo(3f, 7f);
             Key("e", 3f); // a tree wants an axe
-            Assert.Equal(2, Object.FindObjectsOfType<CollectionItem>().Count(c => c.ConfigID == 10001));
+            int Trees() => Object.FindObjectsOfType<CollectionItem>().Count(c => c.ConfigID == 10001);
+            Assert.Equal(2, Trees());
             Give(10012, 1);
             Key("1");
             Key("e", 3f);
-            Assert.Equal((10001, 1), (broken, Object.FindObjectsOfType<CollectionItem>().Count(c => c.ConfigID == 10001)));
+            Assert.Equal((10001, 1), (broken, Trees()));
             Assert.True(Owned(10001) >= 2);
             Assert.True(System<CollectionSystem>().HasCollectionRecord("Zero", new Vector3(3, 7)));
             CollectionMgr.Instance.ResetMapCollection();
@@ -424,7 +436,7 @@ namespace Torvibex.Tests
         }
 
         [Fact]
-        public void ARecipeAndAMemoryCanAreLearnedFromTheHand()
+        public void RecipeMemoryCanFragmentsAndMapAreUsedFromTheHand()
         {
             EnterZero();
             Give(10030, 1);
@@ -440,10 +452,17 @@ namespace Torvibex.Tests
                 Game.Interface.SendCommand(new Command_AddInventoryIntoBag { ItemID = 10031, Count = 1, KeyValues = new[] { $"SkillID,{skill}" } });
                 Key("2"); Key("1");
                 Key("space");
-                Click(UIKit.GetPanel<UISelectTeamPetPanel>().Teams.GetChild(0).GetComponent<UnityEngine.UI.Button>());
+                Click(UIKit.GetPanel<UISelectTeamPetPanel>().Teams.GetChild(0).GetComponent<Button>());
                 Assert.Contains(skill, pet.BattleSkills);
             }
             Assert.Equal(1, Count(10031)); // the second can: the skill is known, nothing is spent
+            Give(10035, 3);
+            Key("2"); Key("space"); // three fragments make a treasure map
+            Assert.Equal((0, 1), (Count(10035), Count(10034)));
+            System<InventorySystem>().GetContainerInventory(ConfigModel.ContainerDataID_ShortcutBar, out var bar);
+            Key((bar.First(i => i.ItemID == 10034).SlotNumber + 1).ToString()); Key("space"); // the map starts its quest
+            Assert.Equal(0, Count(10034));
+            Assert.Contains(Model<PlayerModel>().QuestDatas, q => q.ConfigID == 10060);
         }
 
         [Fact]
@@ -458,7 +477,7 @@ namespace Torvibex.Tests
             var pi = Player.Instance.PlayerInteract;
             global::System.Console.WriteLine("HOE " + pi.CurrentFocus?.name + " n=" + pi.InteractTriggers.Count + " tips " + pi.InteractTips.Count + " st " + Player.Instance.PlayerState.PlayerStatusFsm.CurrentStateId + " plot " + pi.PlotSelector?.CurIndicatorPosition);
             Key("e", 5f);
-            global::System.Console.WriteLine("HOE2 " + Pavage(11, -2) + " q " + Game.Interface.SendQuery<QuestData>(new Query_QuestData { QuestID = "10038" })?.Status + " talk " + Player.Instance.GetComponentInChildren<UnityEngine.UI.Text>()?.text);
+            global::System.Console.WriteLine("HOE2 " + Pavage(11, -2) + " q " + Game.Interface.SendQuery<QuestData>(new Query_QuestData { QuestID = "10038" })?.Status + " talk " + Player.Instance.GetComponentInChildren<Text>()?.text);
         }
 
         // ---- the rules the jobs rest on ----
@@ -487,11 +506,11 @@ namespace Torvibex.Tests
         {
             EnterZero();
             ConstructionMgr.Instance.Create(10016, new Vector3(20, 0)); // no wood
-            Assert.Equal(0, Game.Interface.SendQuery(new Query_ConstructionCount { ConstructionConfigID = 10016 }));
+            Assert.Equal(0, Built(10016));
             Give(10001, 10);
             ConstructionMgr.Instance.Create(10016, new Vector3(20, 0));
             ConstructionMgr.Instance.Create(10016, new Vector3(24, 0)); // one sell crate at most
-            Assert.Equal((1, 5), (Game.Interface.SendQuery(new Query_ConstructionCount { ConstructionConfigID = 10016 }), Count(10001)));
+            Assert.Equal((1, 5), (Built(10016), Count(10001)));
         }
 
         [Fact]
