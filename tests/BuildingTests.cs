@@ -465,21 +465,6 @@ namespace Torvibex.Tests
             Assert.Contains(Model<PlayerModel>().QuestDatas, q => q.ConfigID == 10060);
         }
 
-        [Fact]
-        public void ScratchHoe()
-        {
-            EnterZero();
-            Give(10010, 1);
-            Key("1");
-            WalkTo(11.2f, -1.3f);
-            Key("e", 5f);
-            System<HelpSystem>().ExecuteCommand("accept_quest 10038"); Frames(0.2f); global::System.Console.WriteLine("Q0 " + Game.Interface.SendQuery<QuestData>(new Query_QuestData { QuestID = "10038" })?.Status + " " + string.Join(",", Model<PlayerModel>().QuestDatas.Select(q => q.ConfigID + ":" + q.Status)));
-            var pi = Player.Instance.PlayerInteract;
-            global::System.Console.WriteLine("HOE " + pi.CurrentFocus?.name + " n=" + pi.InteractTriggers.Count + " tips " + pi.InteractTips.Count + " st " + Player.Instance.PlayerState.PlayerStatusFsm.CurrentStateId + " plot " + pi.PlotSelector?.CurIndicatorPosition);
-            Key("e", 5f);
-            global::System.Console.WriteLine("HOE2 " + Pavage(11, -2) + " q " + Game.Interface.SendQuery<QuestData>(new Query_QuestData { QuestID = "10038" })?.Status + " talk " + Player.Instance.GetComponentInChildren<Text>()?.text);
-        }
-
         // ---- the rules the jobs rest on ----
 
         [Fact]
