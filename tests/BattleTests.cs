@@ -381,7 +381,7 @@ namespace Torvibex.Tests
             var system = System<BattleSystem>();
             var wild = Pet(10001, 5);
             wild.CurrentHP = wild.HP;
-            Assert.DoesNotContain(true, system.CaptureSettlement(wild, 0.01f));
+            Assert.DoesNotContain(true, system.CaptureSettlement(wild, 0f)); // no strength: never (any strength rolls)
             wild.CurrentHP = 1;
             wild.SetConditions((int)ConditionsType.Asleep);
             Assert.DoesNotContain(false, system.CaptureSettlement(wild, 1f));

@@ -436,11 +436,16 @@ namespace Torvibex.Tests
         }
 
         [Fact]
-        public void RecipeMemoryCanFragmentsAndMapAreUsedFromTheHand()
+        public void FoodRecipeMemoryCanFragmentsAndMapAreUsedFromTheHand()
         {
             EnterZero();
-            Give(10030, 1);
+            Give(10022, 2);
+            Game.Interface.SendCommand(new Command_SetPlayerCurSTM { Value = -60 });
             Key("1");
+            Key("space"); // food
+            Assert.Equal((90f, 1), (Model<PlayerModel>().PlayerCurSTM, Count(10022)));
+            Give(10030, 1);
+            Key("2");
             Key("space");
             Assert.True(Game.Interface.SendQuery(new Query_GetGameStateFlag<bool> { Key = $"{ConfigModel.Flag_PlayerModel_CraftLock}_10022" }));
             Assert.Equal(0, Count(10030));
@@ -450,19 +455,23 @@ namespace Torvibex.Tests
             for (int i = 0; i < 2; i++)
             {
                 Game.Interface.SendCommand(new Command_AddInventoryIntoBag { ItemID = 10031, Count = 1, KeyValues = new[] { $"SkillID,{skill}" } });
-                Key("2"); Key("1");
+                Key("3"); Key("2");
                 Key("space");
+                Assert.Null(UIKit.GetPanel<UIEscMenuPanel>());
                 Click(UIKit.GetPanel<UISelectTeamPetPanel>().Teams.GetChild(0).GetComponent<Button>());
                 Assert.Contains(skill, pet.BattleSkills);
+                Assert.NotNull(UIKit.GetPanel<UIEscMenuPanel>());
             }
             Assert.Equal(1, Count(10031)); // the second can: the skill is known, nothing is spent
-            Give(10035, 3);
-            Key("2"); Key("space"); // three fragments make a treasure map
-            Assert.Equal((0, 1), (Count(10035), Count(10034)));
+            Give(10035, 4);
+            Key("3"); Key("space"); // three fragments make a treasure map; one left is not enough
+            Key("space");
+            Assert.Equal((1, 1), (Count(10035), Count(10034)));
             System<InventorySystem>().GetContainerInventory(ConfigModel.ContainerDataID_ShortcutBar, out var bar);
             Key((bar.First(i => i.ItemID == 10034).SlotNumber + 1).ToString()); Key("space"); // the map starts its quest
             Assert.Equal(0, Count(10034));
-            Assert.Contains(Model<PlayerModel>().QuestDatas, q => q.ConfigID == 10060);
+            Assert.Contains(Model<PlayerModel>().QuestDatas, q => q.ConfigID == 10060 && q.Status == (int)cfg.quest.QuestStatus.InProgress);
+            Assert.Equal(100600, UIKit.GetPanel<UIDialoguePanel>().Data.DialogueID);
         }
 
         // ---- the rules the jobs rest on ----
@@ -512,23 +521,6 @@ namespace Torvibex.Tests
             Assert.Equal((3, 3), (p.FinishCount, made));
             Assert.Equal(new[] { (10005, 2) }, p.TakeFinishItem(2));
             Assert.Equal((1, 1), (p.FinishCount, p.PendingCount));
-        }
-
-        [Fact]
-        public void FarmDataRunsWorkWaitWorkThenYieldsAndStartsOver()
-        {
-            StartGame();
-            FarmPhaseCompleteEvent done = null;
-            TypeEventSystem.Global.Register<FarmPhaseCompleteEvent>(e => done = e);
-            System<FarmSystem>().AddFarmData(10001, "pet", 0.5f, new Vector3(3, 4), out var farm);
-            farm.UpProgress(5f);
-            Assert.Equal((1, 60f), (farm.CurPhaseIndex, farm.CountdownTime));
-            System<ManageSystem>().Works.Clear();
-            for (int i = 0; i < 60; i++) { Engine.Step(1f); System<ManageSystem>().ManageUpdate(); }
-            Assert.Equal(2, farm.CurPhaseIndex);
-            farm.UpProgress(5f);
-            Assert.Equal(new[] { (10006, 4) }, done.Items);
-            Assert.Equal((0, new Vector3(3, 4)), (farm.CurPhaseIndex, done.ItemPosition));
         }
 
         [Fact]

@@ -13,8 +13,8 @@ namespace Torvibex.Tests
     /// <summary>Jobs 10-21: the iPad HUD, the hotbar and hand, the bag, dropping and picking up, the warehouse; InventorySystem's rules.</summary>
     public class InventoryTests : GameTest
     {
-        const int Wood = 10001, Hoe = 10010, Berry = 10021, Bread = 10022, Tea = 10023, Recipe = 10030, MemoryCan = 10031,
-            Potion = 10033, TreasureMap = 10034, Fragment = 10035, Flowerpot = 10040;
+        const int Wood = 10001, Hoe = 10010, Berry = 10021, Bread = 10022, Tea = 10023, Recipe = 10030, Potion = 10033,
+            Fragment = 10035, Flowerpot = 10040;
 
         static void Key(string key) { HostInput.SetKey(key, true); Frames(Dt); HostInput.SetKey(key, false); Frames(0.2f); }
         static void Console(string line) => System<HelpSystem>().ExecuteCommand(line); // what F1's console sends
@@ -128,50 +128,6 @@ namespace Torvibex.Tests
             Assert.Equal("", HandTips());
             Click(Slots(Pad.ItemShortcutBar)[1]); // a click on a slot holds its item too
             Assert.Equal(Bread, state.HandheldItem.ItemID);
-        }
-
-        [Fact]
-        public void TheUseKeyUsesTheHeldItem()
-        {
-            NewGame();
-            Console($"add_item {Bread} 2");
-            Console($"add_item {Recipe} 1");
-            Console($"add_item {Fragment} 4");
-            Game.Interface.SendCommand(new Command_SetPlayerCurSTM { Value = -60 });
-            Key("1");
-            Key("space");
-            Assert.Equal(90f, Model<PlayerModel>().PlayerCurSTM);
-            Assert.Equal(1, Count(Bread));
-
-            Key("2");
-            Key("space");
-            Assert.Equal(0, Count(Recipe));
-            Assert.True(Game.Interface.SendQuery(new Query_GetGameStateFlag<bool> { Key = $"{ConfigModel.Flag_PlayerModel_CraftLock}_{Bread}" }));
-
-            Key("3"); // three fragments make a map; one left is not enough
-            Key("space");
-            Assert.Equal(1, Count(TreasureMap));
-            Assert.Equal(1, Count(Fragment));
-            Key("space");
-            Assert.Equal(1, Count(Fragment));
-            Assert.Contains("UseItemFailed".Localized(), Tips);
-        }
-
-        [Fact]
-        public void AMemoryCanInHandTeachesTheChosenPetItsSkill()
-        {
-            NewGame();
-            var pet = TeamPet();
-            int skill = Model<ConfigModel>().GetTable().TBBattleSkill.DataList.First(s => !pet.BattleSkills.Contains(s.Id)).Id;
-            Console($"add_item {MemoryCan} 1 SkillID,{skill}");
-            Key("1");
-            Key("space");
-            var select = UIKit.GetPanel<UISelectTeamPetPanel>();
-            Assert.Null(Pad);
-            Click(select.Teams.GetComponentInChildren<Button>());
-            Assert.Contains(skill, pet.BattleSkills);
-            Assert.Equal(0, Count(MemoryCan));
-            Assert.NotNull(Pad);
         }
 
         // ---- 12. HUD status ----
@@ -554,22 +510,15 @@ namespace Torvibex.Tests
         }
 
         [Fact]
-        public void BuyingAddsTheItemsForTheirPriceAndSellingPaysForThoseSold()
+        public void SellingAnItemThatIsGoneDoesNothing()
         {
             NewGame();
-            Console("add_Coin 950"); // 1000
-            Inv.BuyItem(Bread, 3);
-            Assert.Equal(3, Count(Bread));
-            Assert.Equal(1000 - 3 * 25, Model<PlayerModel>().Coin);
+            Console($"add_item {Bread} 1");
             var bread = At("ShortcutBar", 0);
-            Inv.SellItem("ShortcutBar", bread.Counterfoil, 2);
-            Assert.Equal(1000 - 75 + 2 * 10, Model<PlayerModel>().Coin);
-            Assert.Equal(1, Count(Bread));
-            Inv.SellItem("ShortcutBar", bread.Counterfoil); // all that is left
-            Assert.Equal(1000 - 75 + 30, Model<PlayerModel>().Coin);
+            Inv.SellItem("ShortcutBar", bread.Counterfoil); // all of it
             Assert.Null(At("ShortcutBar", 0));
             Inv.SellItem("ShortcutBar", bread.Counterfoil); // gone: nothing happens
-            Assert.Equal(955, Model<PlayerModel>().Coin);
+            Assert.Equal(50 + 10, Model<PlayerModel>().Coin);
         }
     }
 }

@@ -378,8 +378,10 @@ namespace Torvibex.Tests
             var settlement = UIKit.GetPanel<UIDailySettlementPanel>();
             Assert.Equal("24", settlement.text_Total.text);
             Assert.Single(settlement.SellInfoSlots.GetComponentsInChildren<SellInfoSlot>());
+            Assert.Equal(0, Coins); // paid once Enter closes the summary
             Key("enter");
             Frames(5f);
+            Assert.Null(UIKit.GetPanel<UIDailySettlementPanel>());
             Assert.Equal(24, Coins);
             System<InventorySystem>().GetContainerInventory(data.ID, out var left);
             Assert.Empty(left);

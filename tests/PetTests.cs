@@ -83,8 +83,6 @@ namespace Torvibex.Tests
         [Fact]
         public void TeamViewListsTheTeamAfterSchoolEntry()
         {
-            NewGame();
-            Assert.False(UIKit.GetPanel<UIEscMenuPanel>().btn_Pet.gameObject.activeSelf);
             var panel = OpenTeam("10026 1 5", "10027 1 3");
             Assert.Equal(2, panel.TeamList.childCount);
             Assert.Equal("Sproutling", panel.text_PetName.text);

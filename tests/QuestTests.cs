@@ -98,7 +98,7 @@ namespace Torvibex.Tests
         }
 
         [Fact]
-        public void ConsoleAndItemAcceptIgnoreTheChecks()
+        public void ConsoleAcceptIgnoresTheChecks()
         {
             NewGame();
             Object.FindObjectOfType<GameRoot>().OpenTest = true;
@@ -107,14 +107,6 @@ namespace Torvibex.Tests
             Frames(0.2f);
             Assert.Equal((int)QuestStatus.InProgress, Quest(10046).Status);
             Assert.Equal(-1, Quest(10046).NpcID);
-
-            Add(10034, 1); // treasure map: AcceptQuest 10060 and its dialogue
-            var map = Model<PlayerModel>().InventoryItemDataDic.Values.SelectMany(l => l).First(d => d.ItemID == 10034);
-            Assert.True(Game.Interface.SendCommand(new Command_UseItem { Item = map }));
-            Frames(0.5f);
-            Assert.Equal((int)QuestStatus.InProgress, Quest(10060).Status);
-            Assert.Equal(100600, UIKit.GetPanel<UIDialoguePanel>().Data.DialogueID);
-            Assert.Equal(0, Count(10034));
         }
 
         [Fact]

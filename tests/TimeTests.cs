@@ -201,26 +201,6 @@ namespace Torvibex.Tests
             Assert.Equal(7, TimeSpan.FromSeconds(Date.DayTime + 2).Hours);
         }
 
-        [Fact]
-        public void WithASellCrateTheSettlementWaitsForEnterAndSellsTheCrate()
-        {
-            NewGame();
-            var inv = System<InventorySystem>();
-            System<ConstructionSystem>().AddConstructionData(10016, 10, 3, out var crate);
-            inv.CreateContainer(crate.ID, ContainerType.SellCrate, 24, out _);
-            inv.RegisterInventory(10001, 10, null, out var wood);
-            inv.TransferInventory(crate.ID, wood);
-            System<HelpSystem>().ExecuteCommand("sleep 10");       // past midnight: a new day's settlement
-            Frames(4f);
-            var panel = UIKit.GetPanel<UIDailySettlementPanel>();
-            Assert.Equal("20", panel.text_Total.text);
-            Assert.Equal(50, Coins);
-            Key("enter");
-            Frames(5f);
-            Assert.Equal(70, Coins);
-            Assert.Null(UIKit.GetPanel<UIDailySettlementPanel>());
-        }
-
         // 72
         [Fact]
         public void WorkingAtZeroStaminaPassesOutAndWakesInTheInfirmary()
