@@ -13,7 +13,6 @@ namespace Luban
     public class SerializationException : Exception
     {
         public SerializationException() : base("config data does not match its bean") { }
-        public SerializationException(string message) : base(message) { }
     }
 
     public static class StringUtil

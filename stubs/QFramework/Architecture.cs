@@ -8,18 +8,12 @@ namespace QFramework
 {
     public interface IArchitecture
     {
-        void RegisterSystem<T>(T system) where T : ISystem;
-        void RegisterModel<T>(T model) where T : IModel;
-        void RegisterUtility<T>(T utility) where T : IUtility;
         T GetSystem<T>() where T : class, ISystem;
         T GetModel<T>() where T : class, IModel;
         T GetUtility<T>() where T : class, IUtility;
         void SendCommand<T>(T command) where T : ICommand;
         TResult SendCommand<TResult>(ICommand<TResult> command);
         TResult SendQuery<TResult>(IQuery<TResult> query);
-        void SendEvent<T>() where T : new();
-        void SendEvent<T>(T e);
-        IUnRegister RegisterEvent<T>(Action<T> onEvent);
     }
 
     public abstract class Architecture<T> : IArchitecture where T : Architecture<T>, new()
@@ -28,7 +22,6 @@ namespace QFramework
         private bool mInited;
         private readonly Dictionary<Type, object> mContainer = new Dictionary<Type, object>();
         private readonly List<object> mOrder = new List<object>();
-        private readonly TypeEventSystem mEvents = new TypeEventSystem();
 
         public static IArchitecture Interface
         {
@@ -94,10 +87,6 @@ namespace QFramework
             query.SetArchitecture(this);
             return query.Do();
         }
-
-        public void SendEvent<TEvent>() where TEvent : new() => mEvents.Send<TEvent>();
-        public void SendEvent<TEvent>(TEvent e) => mEvents.Send(e);
-        public IUnRegister RegisterEvent<TEvent>(Action<TEvent> onEvent) => mEvents.Register(onEvent);
     }
 
     /// <summary>Finds the game's single Architecture&lt;T&gt; subclass (for ViewController and UIPanel).</summary>
@@ -194,9 +183,6 @@ namespace QFramework
         public static void SendCommand<T>(this ICanSendCommand self, T command) where T : ICommand => self.GetArchitecture().SendCommand(command);
         public static TResult SendCommand<TResult>(this ICanSendCommand self, ICommand<TResult> command) => self.GetArchitecture().SendCommand(command);
         public static TResult SendQuery<TResult>(this ICanSendQuery self, IQuery<TResult> query) => self.GetArchitecture().SendQuery(query);
-        public static void SendEvent<T>(this ICanSendEvent self) where T : new() => self.GetArchitecture().SendEvent<T>();
-        public static void SendEvent<T>(this ICanSendEvent self, T e) => self.GetArchitecture().SendEvent(e);
-        public static IUnRegister RegisterEvent<T>(this ICanRegisterEvent self, Action<T> onEvent) => self.GetArchitecture().RegisterEvent(onEvent);
     }
 
     public interface IUnRegister { void UnRegister(); }
@@ -266,21 +252,12 @@ namespace QFramework
             }
         }
 
-        public void SetValueWithoutEvent(T newValue) => mValue = newValue;
-
         public IUnRegister Register(Action<T> onValueChanged)
         {
             mOnValueChanged += onValueChanged;
             return new CustomUnRegister(() => mOnValueChanged -= onValueChanged);
         }
 
-        public IUnRegister RegisterWithInitValue(Action<T> onValueChanged)
-        {
-            onValueChanged(mValue);
-            return Register(onValueChanged);
-        }
-
-        public static implicit operator T(BindableProperty<T> property) => property.Value;
         public override string ToString() => mValue?.ToString();
     }
 }

@@ -106,7 +106,6 @@ namespace QFramework
         public static T InstantiateWithParent<T>(this T self, Component parent) where T : Object => Object.Instantiate(self, parent.transform);
 
         public static void DestroySelf(this GameObject self) => Object.Destroy(self);
-        public static void DestroySelf<T>(this T self) where T : Component => Object.Destroy(self.gameObject);
 
         /// <summary>Destroys the object, if there is one (null-safe).</summary>
         public static void DestroySelfGracefully(this GameObject self)
@@ -121,21 +120,9 @@ namespace QFramework
 
         public static void DestroyGameObjGracefully<T>(this T self) where T : Component => self.DestroySelfGracefully();
 
-        public static GameObject DestroyChildren(this GameObject self)
-        {
-            self.transform.DestroyChildren();
-            return self;
-        }
-
         public static T DestroyChildren<T>(this T self) where T : Component
         {
             foreach (Transform child in self.transform) Object.Destroy(child.gameObject);
-            return self;
-        }
-
-        public static GameObject AsLastSibling(this GameObject self)
-        {
-            self.transform.SetAsLastSibling();
             return self;
         }
 
@@ -159,7 +146,6 @@ namespace QFramework
             return self;
         }
 
-        public static Vector3 Position(this GameObject self) => self.transform.position;
         public static Vector3 Position(this Component self) => self.transform.position;
         public static float PositionX(this Component self) => self.transform.position.x;
         public static float PositionY(this Component self) => self.transform.position.y;

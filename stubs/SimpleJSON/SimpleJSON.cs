@@ -34,11 +34,9 @@ namespace SimpleJSON
         public bool IsString => Tag == JSONNodeType.String;
         public bool IsNumber => Tag == JSONNodeType.Number;
         public bool IsBoolean => Tag == JSONNodeType.Boolean;
-        public bool IsNull => Tag == JSONNodeType.NullValue;
 
         /// <summary>A missing key or index gives an empty node (Tag None), as SimpleJSON's lazy node does.</summary>
         public JSONNode this[string key] => new JSONNode((mToken as JObject)?[key]);
-        public JSONNode this[int index] => new JSONNode(mToken is JArray a && index >= 0 && index < a.Count ? a[index] : null);
 
         public int Count => mToken is JContainer c ? c.Count : 0;
         public JSONNode AsArray => IsArray ? this : null;
@@ -55,7 +53,6 @@ namespace SimpleJSON
         public string Value => mToken is JValue v ? System.Convert.ToString(v.Value, CultureInfo.InvariantCulture) ?? "" : mToken?.ToString() ?? "";
         public int AsInt => (int)AsDouble;
         public float AsFloat => (float)AsDouble;
-        public long AsLong => IsNumber ? (long)mToken : 0;
         public double AsDouble => IsNumber ? (double)mToken : double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : 0;
         public bool AsBool => IsBoolean ? (bool)mToken : bool.TryParse(Value, out var b) && b;
 

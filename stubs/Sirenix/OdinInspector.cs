@@ -1,12 +1,7 @@
-// Stand-in for Sirenix Odin Inspector: the editor-only attributes the game puts on fields, plain.
+// Stand-in for Sirenix Odin Inspector: the namespace that Command.cs imports (it uses none of its attributes), plain.
 using System;
 
 namespace Sirenix.OdinInspector
 {
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public class LabelTextAttribute : Attribute
-    {
-        public string Text;
-        public LabelTextAttribute(string text) { Text = text; }
-    }
+    public class LabelTextAttribute : Attribute { }
 }

@@ -4,8 +4,6 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13 }
-
     public static class Application
     {
         static string sPersistentDataPath;
@@ -16,11 +14,7 @@ namespace UnityEngine
             get => sPersistentDataPath ??= Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Torvibex");
             set => sPersistentDataPath = value;
         }
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string version { get; set; } = "1.0.0";
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isPlaying => true;
-        public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
         /// <summary>Sends OnApplicationQuit and raises Engine.QuitRequested (the host stops).</summary>
         public static void Quit() => Engine.Quit();
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);

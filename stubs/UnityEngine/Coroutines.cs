@@ -10,7 +10,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour mOwner;
-        internal IEnumerator mRoot;
         internal readonly Stack<IEnumerator> mStack = new Stack<IEnumerator>();
         internal object mWait;
         internal float mWaitUntil;
@@ -39,13 +38,6 @@ namespace UnityEngine
         readonly Func<bool> mPredicate;
         public WaitUntil(Func<bool> predicate) { mPredicate = predicate; }
         public override bool keepWaiting => !mPredicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> mPredicate;
-        public WaitWhile(Func<bool> predicate) { mPredicate = predicate; }
-        public override bool keepWaiting => mPredicate();
     }
 
     // Finished by whoever started the work (scene loading, resource loading) through Complete().

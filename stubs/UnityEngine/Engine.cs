@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (the player loop): scene roots, messages, coroutines, Invoke, Destroy and Instantiate, stepped by the host/tests.
+// Stand-in for UnityEngine (the player loop): scene roots, messages, coroutines, Destroy and Instantiate, stepped by the host/tests.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,7 +11,6 @@ namespace UnityEngine
         internal static readonly List<GameObject> sRoots = new List<GameObject>();
         internal static readonly List<MonoBehaviour> sBehaviours = new List<MonoBehaviour>();
         internal static readonly List<Component> sPhysics = new List<Component>();
-        internal static readonly List<InvokeEntry> sInvokes = new List<InvokeEntry>();
         static readonly List<Coroutine> sCoroutines = new List<Coroutine>();
         static readonly List<Object> sPending = new List<Object>();
         static readonly List<KeyValuePair<Object, double>> sDelayed = new List<KeyValuePair<Object, double>>();
@@ -28,12 +27,11 @@ namespace UnityEngine
         /// <summary>Fired at the start of Reset(): other stand-ins clear their static state here.</summary>
         public static event Action Resetting;
 
-        /// <summary>Runs one frame: PreUpdate, Start, FixedUpdate, physics, Update, Invoke, coroutines, LateUpdate, 2D triggers, destroys, PostFrame.</summary>
+        /// <summary>Runs one frame: PreUpdate, Start, FixedUpdate, physics, Update, coroutines, LateUpdate, 2D triggers, destroys, PostFrame.</summary>
         public static void Step(float deltaTime)
         {
             System.Threading.SynchronizationContext.SetSynchronizationContext(sContext);
             FrameCount++;
-            Time.unscaledDeltaTime = deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
             sTime += Time.deltaTime; sUnscaled += deltaTime;
             Time.time = (float)sTime; Time.unscaledTime = (float)sUnscaled;
@@ -42,7 +40,6 @@ namespace UnityEngine
             Broadcast("FixedUpdate");
             Guard(() => Physics2D.Simulate(Time.deltaTime));
             Broadcast("Update");
-            RunInvokes();
             RunCoroutines(false);
             sContext.Run();
             Broadcast("LateUpdate");
@@ -81,7 +78,7 @@ namespace UnityEngine
             // objects made by OnDisable/OnDestroy handlers meanwhile are destroyed too, so that nothing is left half alive
             for (int guard = 0; sRoots.Count > 0 && guard < 10; guard++)
                 foreach (var go in sRoots.ToArray()) Guard(() => DestroyNow(go));
-            sRoots.Clear(); sBehaviours.Clear(); sPhysics.Clear(); sInvokes.Clear(); sCoroutines.Clear();
+            sRoots.Clear(); sBehaviours.Clear(); sPhysics.Clear(); sCoroutines.Clear();
             sPending.Clear(); sDelayed.Clear();
             FrameCount = 0; QuitRequested = false; sTime = sUnscaled = 0;
             Time.Reset();
@@ -279,28 +276,6 @@ namespace UnityEngine
                 foreach (var c in Walk(t.gameObject, includeInactive)) yield return c;
         }
 
-        internal static GameObject Find(string name)
-        {
-            if (string.IsNullOrEmpty(name)) return null;
-            int slash = name.IndexOf('/');
-            if (slash < 0)
-            {
-                foreach (var go in AllObjects(false)) if (go.name == name) return go;
-                return null;
-            }
-            var first = name.Substring(0, slash);
-            var rest = name.Substring(slash + 1);
-            var starts = first.Length == 0 ? sRoots.FindAll(g => g.mActive) : new List<GameObject>(AllObjects(false));
-            if (first.Length == 0) { slash = rest.IndexOf('/'); first = slash < 0 ? rest : rest.Substring(0, slash); rest = slash < 0 ? "" : rest.Substring(slash + 1); }
-            foreach (var go in starts)
-            {
-                if (go.name != first) continue;
-                var t = rest.Length == 0 ? go.transform : go.transform.Find(rest);
-                if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-            }
-            return null;
-        }
-
         // ---------------- destroy ----------------
         internal static void Destroy(Object obj, float t)
         {
@@ -359,7 +334,6 @@ namespace UnityEngine
             if (inScene && c is MonoBehaviour mb)
             {
                 StopCoroutines(mb, co => true);
-                sInvokes.RemoveAll(i => i.Owner == mb);
                 if (mb.mAwoken) Send(mb, "OnDestroy");
                 sBehaviours.Remove(mb);
             }
@@ -367,7 +341,7 @@ namespace UnityEngine
             c.mDestroyed = true;
         }
 
-        // ---------------- coroutines and Invoke ----------------
+        // ---------------- coroutines ----------------
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) { Debug.LogError("StartCoroutine: routine is null"); return null; }
@@ -376,7 +350,7 @@ namespace UnityEngine
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{owner.name}' is inactive!");
                 return null;
             }
-            var co = new Coroutine { mOwner = owner, mRoot = routine };
+            var co = new Coroutine { mOwner = owner };
             co.mStack.Push(routine);
             sCoroutines.Add(co);
             Advance(co);
@@ -426,29 +400,8 @@ namespace UnityEngine
             }
         }
 
-        internal sealed class InvokeEntry
-        {
-            public MonoBehaviour Owner;
-            public string Method;
-            public double Time;
-        }
-
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time) =>
-            sInvokes.Add(new InvokeEntry { Owner = owner, Method = method, Time = sTime + time });
-
-        static void RunInvokes()
-        {
-            foreach (var i in sInvokes.ToArray())
-            {
-                if (i.Owner.mDestroyed) { sInvokes.Remove(i); continue; }
-                if (i.Time > sTime + 1e-5) continue;
-                sInvokes.Remove(i);
-                Send(i.Owner, i.Method);
-            }
-        }
-
         // ---------------- instantiate ----------------
-        internal static Object Clone(Object original, Transform parent, bool worldStays, bool setPose = false, Vector3 pos = default, Quaternion rot = default)
+        internal static Object Clone(Object original, Transform parent)
         {
             if (original is null || original.mDestroyed) throw new ArgumentException("The Object you want to instantiate is null.");
             var srcGo = original as GameObject ?? (original as Component)?.gameObject;
@@ -469,8 +422,7 @@ namespace UnityEngine
             var src = srcGo.transform;
             if (parent != null) { t.mParent = parent; parent.mChildren.Add(t); }
             else if (!asset) sRoots.Add(root);
-            if (setPose) { t.position = pos; t.rotation = rot; }
-            else if (parent == null || worldStays) { t.position = src.position; t.rotation = src.rotation; }
+            if (parent == null) { t.position = src.position; t.rotation = src.rotation; }
 
             if (!asset)
             {

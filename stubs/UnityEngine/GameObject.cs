@@ -24,13 +24,11 @@ namespace UnityEngine
         }
 
         public Transform transform => mTransform;
-        public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public bool activeSelf => mActive;
         public bool activeInHierarchy => mActive && (mTransform.mParent == null || mTransform.mParent.gameObject.activeInHierarchy);
         internal bool InScene => !mAsset && !mDestroyed;
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -84,7 +82,6 @@ namespace UnityEngine
             return list;
         }
 
-        public static GameObject Find(string name) => Engine.Find(name);
         public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (var go in Engine.AllObjects(false)) if (go.tag == tag) return go;

@@ -29,12 +29,6 @@ namespace UnityEngine
         internal override Vector2 LocalSize => size;
     }
 
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius { get; set; } = 0.5f;
-        internal override Vector2 LocalSize => new Vector2(2f * radius, 2f * radius);
-    }
-
     public class CapsuleCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = new Vector2(0.5f, 1f);
@@ -63,15 +57,11 @@ namespace UnityEngine
     {
         public Vector2 velocity { get; set; }
         public RigidbodyType2D bodyType { get; set; }
-        public float gravityScale { get; set; } = 1f;
-        public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        public void MovePosition(Vector2 p) => position = p;
     }
 
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
         public GameObject gameObject => collider?.gameObject;
     }
 
@@ -132,7 +122,7 @@ namespace UnityEngine
         static void Deliver(Collider2D self, Collider2D other, string phase, bool trigger)
         {
             if (self.mDestroyed || (other.mDestroyed && phase != "Exit")) return;
-            object arg = trigger ? other : new Collision2D { collider = other, otherCollider = self };
+            object arg = trigger ? other : new Collision2D { collider = other };
             var msg = (trigger ? "OnTrigger" : "OnCollision") + phase + "2D";
             var go = self.gameObject;
             var rb = go.mDestroyed ? null : self.attachedRigidbody;

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine components that only show or play (SpriteRenderer, Canvas, CanvasGroup, Animator, AudioSource, AudioListener, ParticleSystem): state only, no output.
-using System.Collections.Generic;
+// Stand-in for UnityEngine components that only show or play (SpriteRenderer, CanvasGroup, Animator, AudioSource, AudioListener, ParticleSystem): state only, no output.
 
 namespace UnityEngine
 {
@@ -14,23 +13,14 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
         public Vector2 size { get; set; } = new Vector2(1f, 1f);
-    }
-
-    public class Canvas : Behaviour
-    {
-        public int sortingOrder { get; set; }
     }
 
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
     }
-
-    public class RuntimeAnimatorController : Object { }
 
     public struct AnimatorStateInfo
     {
@@ -39,39 +29,27 @@ namespace UnityEngine
         public float normalizedTime { get; internal set; }
     }
 
-    /// <summary>No animation data: each played state is a one-second clip on the frame clock; parameters are stored.</summary>
+    /// <summary>No animation data: each played state is a one-second clip on the frame clock.</summary>
     public class Animator : Behaviour
     {
         const float ClipLength = 1f;
-        readonly Dictionary<string, object> mParams = new Dictionary<string, object>();
         float mStateTime = float.NaN;
 
         public float speed { get; set; } = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => mStateTime = Time.time - normalizedTime * ClipLength;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo
         {
             length = ClipLength, speed = 1f, normalizedTime = float.IsNaN(mStateTime) ? 0f : (Time.time - mStateTime) * speed / ClipLength
         };
-        public void SetTrigger(string name) => mParams[name] = true;
-        public void SetBool(string name, bool v) => mParams[name] = v;
-        public bool GetBool(string name) => mParams.TryGetValue(name, out var v) && v is bool b && b;
-        public void SetFloat(string name, float v) => mParams[name] = v;
-        public float GetFloat(string name) => mParams.TryGetValue(name, out var v) && v is float f ? f : 0f;
-        public void SetInteger(string name, int v) => mParams[name] = v;
-        public int GetInteger(string name) => mParams.TryGetValue(name, out var v) && v is int i ? i : 0;
     }
 
     public class AudioSource : Behaviour
     {
-        float mStarted = float.NaN;
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
-        /// <summary>True from Play until Stop, or until the clip's length has passed when not looping.</summary>
-        public bool isPlaying => !float.IsNaN(mStarted) && (loop || clip == null || Time.time - mStarted < clip.length);
-        public void Play() => mStarted = Time.time;
-        public void Stop() => mStarted = float.NaN;
+        public void Play() { }
+        public void Stop() { }
     }
 
     public class AudioListener : Behaviour { }
@@ -85,9 +63,6 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         float mRate = 10f;
-        public bool isPlaying { get; private set; } = true;
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
         public EmissionModule emission => new EmissionModule(this);
 
         public struct EmissionModule

@@ -12,10 +12,8 @@ namespace UnityEngine
         Quaternion mLocalRotation = Quaternion.identity;
 
         public Vector3 localPosition { get => mLocalPosition; set => mLocalPosition = value; }
-        public Quaternion localRotation { get => mLocalRotation; set => mLocalRotation = value; }
         public Vector3 localScale { get => mLocalScale; set => mLocalScale = value; }
         public Vector3 localEulerAngles { get => mLocalRotation.eulerAngles; set => mLocalRotation = Quaternion.Euler(value); }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => mParent == null ? mLocalScale : Vector3.Scale(mParent.lossyScale, mLocalScale);
         public Quaternion rotation
         {

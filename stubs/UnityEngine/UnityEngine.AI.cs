@@ -20,13 +20,6 @@ namespace UnityEngine.AI
 			return true;
 		}
 
-		public bool Warp(Vector3 position)
-		{
-			transform.position = position;
-			hasPath = false;
-			return true;
-		}
-
 		private void Update()
 		{
 			velocity = Vector3.zero;

@@ -9,11 +9,10 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left, Right, Middle }
+		public enum InputButton { Left, Right }
 		public InputButton button;
-		public Vector2 position, delta, scrollDelta;
-		public GameObject pointerEnter, pointerPress, pointerDrag;
-		public int clickCount;
+		public Vector2 position, scrollDelta;
+		public GameObject pointerPress, pointerDrag;
 	}
 
 	public interface IEventSystemHandler { }
@@ -94,7 +93,6 @@ namespace UnityEngine.EventSystems
 			var click = Handler<IPointerClickHandler>(go);
 			data.pointerPress = Send<IPointerDownHandler>(go, h => h.OnPointerDown(data)) ?? click;
 			if (data.pointerPress != null) Send<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
-			data.clickCount = 1;
 			return click != null && Send<IPointerClickHandler>(click, h => h.OnPointerClick(data)) != null;
 		}
 
@@ -113,8 +111,6 @@ namespace UnityEngine.EventSystems
 		}
 
 		public static void Enter(GameObject go) { var d = NewData(go, 0); Send<IPointerEnterHandler>(go, h => h.OnPointerEnter(d)); }
-		public static void Exit(GameObject go) { var d = NewData(go, 0); Send<IPointerExitHandler>(go, h => h.OnPointerExit(d)); }
-		public static void Scroll(GameObject go, float y) { var d = NewData(go, 0); d.scrollDelta = new Vector2(0, y); Send<IScrollHandler>(go, h => h.OnScroll(d)); }
 
 		/// <summary>Types text into the selected InputField (else the last active one) and presses Enter: onValueChanged, onEndEdit, onSubmit.</summary>
 		public static bool Type(string text)
@@ -138,7 +134,6 @@ namespace UnityEngine.EventSystems
 		private static PointerEventData NewData(GameObject go, PointerEventData.InputButton button) => new PointerEventData
 		{
 			button = button,
-			pointerEnter = go,
 			position = go != null ? (Vector2)go.transform.position : Vector2.zero,
 		};
 

@@ -10,7 +10,6 @@ namespace UnityEngine.Events
 	{
 		private readonly List<UnityAction> mCalls = new List<UnityAction>();
 		public void AddListener(UnityAction call) { mCalls.Add(call); }
-		public void RemoveListener(UnityAction call) { mCalls.Remove(call); }
 		public void RemoveAllListeners() { mCalls.Clear(); }
 		public void Invoke() { foreach (var call in mCalls.ToArray()) call(); }
 	}
@@ -19,8 +18,6 @@ namespace UnityEngine.Events
 	{
 		private readonly List<UnityAction<T0>> mCalls = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) { mCalls.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { mCalls.Remove(call); }
-		public void RemoveAllListeners() { mCalls.Clear(); }
 		public void Invoke(T0 arg0) { foreach (var call in mCalls.ToArray()) call(arg0); }
 	}
 }

@@ -8,17 +8,16 @@ namespace UnityEngine.InputSystem
 	public class ButtonControl
 	{
 		internal bool mRaw, mDown;
-		internal int mPressFrame = -1, mReleaseFrame = -1;
+		internal int mPressFrame = -1;
 		public bool isPressed => mDown;
 		public bool wasPressedThisFrame => mPressFrame == HostInput.Frame;
-		public bool wasReleasedThisFrame => mReleaseFrame == HostInput.Frame;
 		public float ReadValue() => mDown ? 1f : 0f;
 
 		internal void Update()
 		{
 			if (mRaw == mDown) return;
 			mDown = mRaw;
-			if (mDown) mPressFrame = HostInput.Frame; else mReleaseFrame = HostInput.Frame;
+			if (mDown) mPressFrame = HostInput.Frame;
 		}
 	}
 
@@ -86,19 +85,14 @@ namespace UnityEngine.InputSystem
 		}
 	}
 
-	public enum InputActionType { Value, Button, PassThrough }
-	public enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
+	public enum InputActionType { Value, Button }
 
 	public class InputAction
 	{
 		public struct CallbackContext
 		{
-			internal CallbackContext(InputAction action, InputActionPhase phase) { this.action = action; this.phase = phase; }
+			internal CallbackContext(InputAction action) { this.action = action; }
 			public InputAction action { get; }
-			public InputActionPhase phase { get; }
-			public bool started => phase == InputActionPhase.Started;
-			public bool performed => phase == InputActionPhase.Performed;
-			public bool canceled => phase == InputActionPhase.Canceled;
 			public T ReadValue<T>() where T : struct => action.ReadValue<T>();
 		}
 
@@ -169,7 +163,7 @@ namespace UnityEngine.InputSystem
 			bool wasInProgress = mInProgress;
 			mValue = Vector2.zero;
 			mActuated = mInProgress = false;
-			if (wasInProgress) Fire(canceled, InputActionPhase.Canceled);
+			if (wasInProgress) Fire(canceled);
 			enabled = false;
 		}
 
@@ -211,26 +205,26 @@ namespace UnityEngine.InputSystem
 			{
 				mPressFrame = mPerformFrame = HostInput.Frame;
 				mInProgress = true;
-				Fire(started, InputActionPhase.Started);
-				Fire(performed, InputActionPhase.Performed);
+				Fire(started);
+				Fire(performed);
 			}
 			else if (now && changed && type != InputActionType.Button)
 			{
 				mPerformFrame = HostInput.Frame;
-				Fire(performed, InputActionPhase.Performed);
+				Fire(performed);
 			}
 			else if (!now && was)
 			{
 				mReleaseFrame = HostInput.Frame;
-				if (mInProgress) Fire(canceled, InputActionPhase.Canceled);
+				if (mInProgress) Fire(canceled);
 				mInProgress = false;
 			}
 		}
 
-		private void Fire(Action<CallbackContext> handlers, InputActionPhase phase)
+		private void Fire(Action<CallbackContext> handlers)
 		{
 			if (handlers == null) return;
-			var context = new CallbackContext(this, phase);
+			var context = new CallbackContext(this);
 			foreach (Action<CallbackContext> handler in handlers.GetInvocationList())
 				try { handler(context); }
 				catch (Exception e) { Debug.LogException(e); }
@@ -241,7 +235,6 @@ namespace UnityEngine.InputSystem
 	{
 		public string name { get; }
 		private readonly List<InputAction> mActions = new List<InputAction>();
-		public IReadOnlyList<InputAction> actions => mActions;
 		public bool enabled => mActions.Exists(a => a.enabled);
 
 		public InputActionMap(string name) { this.name = name; }
@@ -260,7 +253,6 @@ namespace UnityEngine.InputSystem
 	public class InputActionAsset
 	{
 		private readonly List<InputActionMap> mMaps = new List<InputActionMap>();
-		public IReadOnlyList<InputActionMap> actionMaps => mMaps;
 		public bool enabled => mMaps.Exists(m => m.enabled);
 		public void AddActionMap(InputActionMap map) { mMaps.Add(map); }
 		public void Enable() { foreach (var m in mMaps) m.Enable(); }
@@ -309,7 +301,6 @@ namespace UnityEngine.InputSystem
 			(button == 1 ? sMouse.rightButton : button == 2 ? sMouse.middleButton : sMouse.leftButton).mRaw = down;
 		}
 
-		public static void SetMousePosition(Vector2 position) { sMousePosition = position; }
 		public static void Scroll(Vector2 delta) { sScroll += delta; }
 
 		private static void Tick()

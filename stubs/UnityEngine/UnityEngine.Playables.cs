@@ -16,7 +16,6 @@ namespace UnityEngine.Playables
 		public string endSignal;
 
 		public void Play() { state = PlayState.Playing; played?.Invoke(this); }
-		public void Pause() { state = PlayState.Paused; }
 		public void Stop()
 		{
 			state = PlayState.Paused; time = 0; stopped?.Invoke(this);

@@ -8,7 +8,6 @@ namespace UnityEngine.UI
 	public class Graphic : MonoBehaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
 		public RectTransform rectTransform => (RectTransform)transform;
 	}
 
@@ -59,7 +58,6 @@ namespace UnityEngine.UI
 		private bool mIsOn;
 
 		public bool isOn { get => mIsOn; set => Set(value, true); }
-		public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
 
 		private void Set(bool value, bool notify)
 		{
@@ -90,18 +88,14 @@ namespace UnityEngine.UI
 		private RectTransform mFillRect;
 		public RectTransform fillRect { get { if (mFillRect == null) mFillRect = BlankChild(this, "Fill"); return mFillRect; } set => mFillRect = value; }
 		private float mMin, mMax = 1f, mValue;
-		private bool mWholeNumbers;
 
 		public float minValue { get => mMin; set { mMin = value; Set(mValue, true); } }
 		public float maxValue { get => mMax; set { mMax = value; Set(mValue, true); } }
-		public bool wholeNumbers { get => mWholeNumbers; set { mWholeNumbers = value; Set(mValue, true); } }
 		public float value { get => mValue; set => Set(value, true); }
-		public void SetValueWithoutNotify(float value) { Set(value, false); }
 
 		private void Set(float value, bool notify)
 		{
 			value = Mathf.Clamp(value, mMin, mMax);
-			if (mWholeNumbers) value = Mathf.Round(value);
 			if (mValue == value) return;
 			mValue = value;
 			if (notify) onValueChanged.Invoke(value);

@@ -78,8 +78,6 @@ namespace UnityEngine
 
         public static string ToJson(object obj, bool prettyPrint = false) =>
             obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, sSettings);
-        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-        public static object FromJson(string json, Type type) => string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject(json, type, sSettings);
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
             if (!string.IsNullOrEmpty(json)) JsonConvert.PopulateObject(json, objectToOverwrite, sSettings);
@@ -174,7 +172,6 @@ namespace UnityEngine
 
         static void Set(string key, object v) { Values[key] = v; sDirty = true; }
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value);
         public static int GetInt(string key, int defaultValue = 0) =>
             Values.TryGetValue(key, out var v) && (v is long || v is int) ? Convert.ToInt32(v) : defaultValue;
@@ -183,7 +180,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") =>
             Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { if (Values.Remove(key)) sDirty = true; }
 
         public static void Save()
         {

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using QFramework;
 using UnityEngine;
 using cfg.enemy;
-using cfg.pet;
 
 namespace Torvibex
 {

@@ -32,7 +32,6 @@ namespace Torvibex
     public enum ETileMapDataUpdateType
     {
         Add = 0,
-        Remove = 1,
     }
 
     // GameObject 标签

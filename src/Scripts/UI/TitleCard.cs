@@ -6,7 +6,6 @@ namespace Torvibex
 {
 	public class TitleCard : ViewController
 	{
-		public Image img_BG;
 		public Image img_Icon;
 		public Text text_Title;
 

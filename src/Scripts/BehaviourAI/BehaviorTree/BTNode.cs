@@ -8,11 +8,6 @@ namespace Torvibex
         protected string mName;
         protected IBlackboard mBlackboard;
 
-        /// <summary>
-        /// 节点名称
-        /// </summary>
-        public string Name => mName;
-
         protected BTNode(string name)
         {
             mName = name;

@@ -79,11 +79,6 @@ public class TBFlooring
     public Dictionary<int, Flooring> DataMap => _dataMap;
     public List<Flooring> DataList => _dataList;
 
-    public Flooring GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
-
-    public Flooring Get(int key) => _dataMap[key];
-    public Flooring this[int key] => _dataMap[key];
-
     public void ResolveRef(Tables tables)
     {
         foreach(var _v in _dataList)

@@ -132,10 +132,7 @@ public class TbItem
     public Dictionary<int, Item> DataMap => _dataMap;
     public List<Item> DataList => _dataList;
 
-    public Item GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
-
     public Item Get(int key) => _dataMap[key];
-    public Item this[int key] => _dataMap[key];
 
     public void ResolveRef(Tables tables)
     {
@@ -222,11 +219,6 @@ public class TbItemEffect
 
     public Dictionary<int, ItemEffect> DataMap => _dataMap;
     public List<ItemEffect> DataList => _dataList;
-
-    public ItemEffect GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
-
-    public ItemEffect Get(int key) => _dataMap[key];
-    public ItemEffect this[int key] => _dataMap[key];
 
     public void ResolveRef(Tables tables)
     {
@@ -365,12 +357,6 @@ public class TbItemDecoration
     }
 
     public Dictionary<int, Decoration> DataMap => _dataMap;
-    public List<Decoration> DataList => _dataList;
-
-    public Decoration GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
-
-    public Decoration Get(int key) => _dataMap[key];
-    public Decoration this[int key] => _dataMap[key];
 
     public void ResolveRef(Tables tables)
     {

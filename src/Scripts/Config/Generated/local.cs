@@ -67,12 +67,6 @@ public class TBTexts
     }
 
     public Dictionary<string, Texts> DataMap => _dataMap;
-    public List<Texts> DataList => _dataList;
-
-    public Texts GetOrDefault(string key) => _dataMap.TryGetValue(key, out var v) ? v : null;
-
-    public Texts Get(string key) => _dataMap[key];
-    public Texts this[string key] => _dataMap[key];
 
     public void ResolveRef(Tables tables)
     {

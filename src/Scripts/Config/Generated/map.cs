@@ -84,11 +84,6 @@ public class TbMap
     public Dictionary<int, Map> DataMap => _dataMap;
     public List<Map> DataList => _dataList;
 
-    public Map GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
-
-    public Map Get(int key) => _dataMap[key];
-    public Map this[int key] => _dataMap[key];
-
     public void ResolveRef(Tables tables)
     {
         foreach(var _v in _dataList)

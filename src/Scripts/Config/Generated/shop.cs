@@ -109,11 +109,6 @@ public class TbShop
     public Dictionary<int, Shop> DataMap => _dataMap;
     public List<Shop> DataList => _dataList;
 
-    public Shop GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
-
-    public Shop Get(int key) => _dataMap[key];
-    public Shop this[int key] => _dataMap[key];
-
     public void ResolveRef(Tables tables)
     {
         foreach(var _v in _dataList)

@@ -69,13 +69,7 @@ public class TbTile
         }
     }
 
-    public Dictionary<int, Tile> DataMap => _dataMap;
     public List<Tile> DataList => _dataList;
-
-    public Tile GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
-
-    public Tile Get(int key) => _dataMap[key];
-    public Tile this[int key] => _dataMap[key];
 
     public void ResolveRef(Tables tables)
     {

@@ -78,11 +78,6 @@ public class TbTool
     public Dictionary<int, Tool> DataMap => _dataMap;
     public List<Tool> DataList => _dataList;
 
-    public Tool GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
-
-    public Tool Get(int key) => _dataMap[key];
-    public Tool this[int key] => _dataMap[key];
-
     public void ResolveRef(Tables tables)
     {
         foreach(var _v in _dataList)

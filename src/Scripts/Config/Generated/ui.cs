@@ -106,11 +106,6 @@ public class TBCharacterCustomMenu
     public Dictionary<int, CharacterCustomMenu> DataMap => _dataMap;
     public List<CharacterCustomMenu> DataList => _dataList;
 
-    public CharacterCustomMenu GetOrDefault(int key) => _dataMap.TryGetValue(key, out var v) ? v : null;
-
-    public CharacterCustomMenu Get(int key) => _dataMap[key];
-    public CharacterCustomMenu this[int key] => _dataMap[key];
-
     public void ResolveRef(Tables tables)
     {
         foreach(var _v in _dataList)

@@ -6,8 +6,6 @@ namespace Torvibex
 {
 	public partial class UIAutomaticFeederPanel
 	{
-		public const string Name = "UIAutomaticFeederPanel";
-
 		[SerializeField]
 		public RectTransform ItemShortcutBar;
 		[SerializeField]
@@ -30,14 +28,6 @@ namespace Torvibex
 			text_ForageTips = null;
 
 			mData = null;
-		}
-
-		public UIAutomaticFeederPanelData Data
-		{
-			get
-			{
-				return mData;
-			}
 		}
 
 		UIAutomaticFeederPanelData mData
