@@ -231,7 +231,7 @@ namespace Torvibex.Tests
         [Fact]
         public void FleeingReturnsToTheRoomWithoutReward()
         {
-            Battle(10001, "add_pet 10027 1 10");
+            Battle(10001, "add_pet 10027 1 20"); // at level 20 always fast enough to flee a wild Wheatail
             Click(Find<BattleMenu>().btn_Run);
             NextTurn();
             Assert.True(InRoom);

@@ -276,11 +276,14 @@ namespace Torvibex.Tests
             Assert.Null(UIKit.GetPanel<UIBattlePanel>());
 
             Key("enter");
-            SetCoins(50);
             Game.Interface.SendCommand(new Command_SetGameStateFlag<int> { Flag = ConfigModel.Flag_PlayerModel_EnemyEncounterRecord, Key = $"{ConfigModel.Flag_PlayerModel_EnemyEncounterRecord}_10030", DefaultValue = 0 });
-            Talk(bram);
-            Choose("Toss a coin into the well (50 coins).");
-            Frames(3f);
+            for (int i = 0; i < 3 && UIKit.GetPanel<UIBattlePanel>() == null; i++) // one wish in 100 finds the reward and ends the talk
+            {
+                SetCoins(50);
+                Talk(bram);
+                Choose("Toss a coin into the well (50 coins).");
+                Frames(3f);
+            }
             Assert.NotNull(UIKit.GetPanel<UIBattlePanel>());
         }
 
