@@ -50,12 +50,19 @@ namespace DG.Tweening
             {
                 mStarted = true;
                 Startup();
-                if (fire) mOnStart?.Invoke();
+                if (fire) Fire(mOnStart);
             }
             if (!mStarted) return;
             Render(position - mDelay, prev - mDelay, fire);
-            if (fire) mOnUpdate?.Invoke();
-            if (fire && prev < Total && position >= Total) mOnComplete?.Invoke();
+            if (fire) Fire(mOnUpdate);
+            if (fire && prev < Total && position >= Total) Fire(mOnComplete);
+        }
+
+        // Safe mode: an exception in a callback is logged as a warning and the tween (or sequence) plays on.
+        internal static void Fire(TweenCallback callback)
+        {
+            try { callback?.Invoke(); }
+            catch (Exception e) { Debug.LogWarning("DOTween callback: " + e); }
         }
 
         internal void Advance(float deltaTime)
@@ -76,7 +83,7 @@ namespace DG.Tweening
             if (!mActive || mLoops < 0) return;
             GoTo(Total, withCallbacks);
             mActive = false;
-            if (!withCallbacks) mOnComplete?.Invoke();
+            if (!withCallbacks) Fire(mOnComplete);
         }
 
         public void Goto(float to, bool andPlay = false)
@@ -126,7 +133,7 @@ namespace DG.Tweening
                 var it = mItems[i];
                 if (it.Tween == null)
                 {
-                    if (fire && it.Start > prevTime && it.Start <= time) it.Callback?.Invoke();
+                    if (fire && it.Start > prevTime && it.Start <= time) Fire(it.Callback);
                 }
                 else if (it.Start <= time && prevTime < it.Start + it.Tween.Total
                          && !(it.Tween.mTarget is UnityEngine.Object o && o == null))

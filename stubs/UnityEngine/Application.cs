@@ -8,10 +8,10 @@ namespace UnityEngine
     {
         static string sPersistentDataPath;
 
-        /// <summary>Save folder; settable (tests point it elsewhere). Default: LocalApplicationData/Torvibex.</summary>
+        /// <summary>Save folder; settable (tests point it elsewhere). Default: ~/.local/share/Torvibex, created as needed.</summary>
         public static string persistentDataPath
         {
-            get => sPersistentDataPath ??= Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Torvibex");
+            get => sPersistentDataPath ??= Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "Torvibex")).FullName;
             set => sPersistentDataPath = value;
         }
         public static int targetFrameRate { get; set; } = -1;

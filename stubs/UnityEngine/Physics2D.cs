@@ -98,7 +98,10 @@ namespace UnityEngine
                     if (!a.isTrigger && !b.isTrigger && bodies[i] == null && bodies[j] == null) continue;
                     if (Overlaps(a, b)) now.Add(Key(a, b));
                 }
-            foreach (var p in now) Notify(p, sContacts.Contains(p) ? "Stay" : "Enter");
+            // a pair whose collider an earlier message of this step took away (disabled, deactivated) gets none
+            foreach (var p in new List<(Collider2D, Collider2D)>(now))
+                if (!p.Item1.Live || !p.Item2.Live) now.Remove(p);
+                else Notify(p, sContacts.Contains(p) ? "Stay" : "Enter");
             foreach (var p in sContacts) if (!now.Contains(p)) Notify(p, "Exit");
             sContacts = now;
         }
@@ -128,7 +131,7 @@ namespace UnityEngine
             var rb = go.mDestroyed ? null : self.attachedRigidbody;
             foreach (var target in rb != null && rb.gameObject != go ? new[] { go, rb.gameObject } : new[] { go })
                 foreach (var c in target.mComponents.ToArray())
-                    if (c is MonoBehaviour mb && mb.isActiveAndEnabled) Engine.Send(mb, msg, arg);
+                    if (c is MonoBehaviour mb && (mb.isActiveAndEnabled || phase == "Exit")) Engine.Send(mb, msg, arg); // a collider disabled or deactivated still hears its exits
         }
 
         static IEnumerable<Collider2D> Live(int layerMask)

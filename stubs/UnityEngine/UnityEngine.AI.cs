@@ -34,6 +34,7 @@ namespace UnityEngine.AI
 		private void OnDisable()
 		{
 			hasPath = false;
+			isStopped = false;
 			velocity = Vector3.zero;
 		}
 	}
