@@ -162,7 +162,7 @@ namespace Torvibex.Tests
         [Fact]
         public void TerminalSendsATeamPetToWorkAndItBuildsASite()
         {
-            var ids = Zero(new[] { "10026 1 5", "10027 1 5" }, 0, (10005, BuildState.Finish, 3), (10009, BuildState.Buiding, 8));
+            var ids = Zero(new[] { "10026 1 5", "10027 1 5" }, 0, (10005, BuildState.Finish, 3), (10001, BuildState.Buiding, 8));
             Use(3);
             var panel = UIKit.GetPanel<UIPetManagerPanel>();
             var work = panel.sv_WorkList.content.GetComponentsInChildren<btn_PetSlot>();
