@@ -3,6 +3,7 @@ using System.Linq;
 using cfg.pet;
 using QFramework;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using Xunit;
 
@@ -92,7 +93,7 @@ namespace Torvibex.Tests
         {
             var go = new GameObject("Trainer");
             go.SetActive(false);
-            go.transform.position = Player.Instance.transform.position;
+            go.transform.position = Player.Instance.transform.position + new Vector3(3f, 0);
             var npc = go.AddComponent<Env_Trigger_Encounter_BattleNPC>();
             npc.EnemyEncounterConfigID = battleID;
             npc.SelfBoxCollider2D = go.AddComponent<BoxCollider2D>();
@@ -118,7 +119,10 @@ namespace Torvibex.Tests
             NewGame();
             Console("add_pet 10027 1 12");
             Trainer(10013);
-            Frames(3f);
+            HostInput.SetKey("rightArrow", true); // the player walks into the trainer
+            Frames(2f);
+            HostInput.SetKey("rightArrow", false);
+            Frames(1f);
             NextTurn();
             Assert.NotNull(UIKit.GetPanel<UIBattlePanel>());
             Assert.Equal(new[] { 10002, 10002 }, Ctx.EnemyTeam.Select(p => p.ConfigID));

@@ -188,6 +188,7 @@ namespace Torvibex.Tests
             Click(StonePath().btn_Apply);
             Key("e"); Key("rightArrow"); Key("e"); Key("rightArrow"); Key("e");
             Assert.Equal((10010, 10010, 0, 0), (Pavage(6, -5), Pavage(7, -5), Pavage(8, -5), Count(10002)));
+            Assert.True(Player.Instance.HasLock); // time stands while paving
             Give(10002, 1);
             for (int i = 0; i < 6; i++) Key("leftArrow");
             Key("e"); // the workbench stands there
@@ -424,7 +425,7 @@ namespace Torvibex.Tests
             wheatail.FeedTheTorvibexEvent.Key = "feed_wheatail"; wheatail.WaterTheTorvibexEvent.Key = "water_wheatail";
             WalkTo(8.5f);
             Key("e", 2f); // it wants forage first
-            Assert.Equal(1, said.Count);
+            Assert.Single(said);
             Key("1");
             Key("e", 3f);
             Assert.Equal(0, Count(10020));

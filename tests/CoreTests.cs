@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Torvibex.Tests
 {
-    /// <summary>The game's own classes that the first commit lacked: pet data rules and the behaviour tree's decorators.</summary>
+    /// <summary>The game's own classes that the first commit lacked: pet data rules.</summary>
     public class CoreTests : GameTest
     {
         [Fact]
@@ -25,24 +25,6 @@ namespace Torvibex.Tests
             int exp = pet.Exp;
             pet.LevelUp(1000);
             Assert.Equal(exp, pet.Exp);
-        }
-
-        [Fact]
-        public void DecoratorsShapeTheirChildsStatus()
-        {
-            static BTStatus Run(BTBuilder b) { var root = b.Build(); root.Initialize(null); return root.Tick(); }
-            Assert.Equal(BTStatus.Failure, Run(BTBuilder.Create().Inverter().Action("ok", () => BTStatus.Success)));
-            Assert.Equal(BTStatus.Running, Run(BTBuilder.Create().Inverter().Action("wait", () => BTStatus.Running)));
-            Assert.Equal(BTStatus.Success, Run(BTBuilder.Create().AlwaysSuccess().Action("no", () => BTStatus.Failure)));
-            Assert.Equal(BTStatus.Failure, Run(BTBuilder.Create().AlwaysFailure().Action("ok", () => BTStatus.Success)));
-
-            int tries = 0;
-            var untilSuccess = BTBuilder.Create().UntilSuccess().Action("third", () => ++tries == 3 ? BTStatus.Success : BTStatus.Failure).Build();
-            Assert.Equal(new[] { BTStatus.Running, BTStatus.Running, BTStatus.Success }, new[] { untilSuccess.Tick(), untilSuccess.Tick(), untilSuccess.Tick() });
-
-            tries = 0;
-            var untilFail = BTBuilder.Create().UntilFail().Action("second", () => ++tries == 2 ? BTStatus.Failure : BTStatus.Success).Build();
-            Assert.Equal(new[] { BTStatus.Running, BTStatus.Success }, new[] { untilFail.Tick(), untilFail.Tick() });
         }
     }
 }

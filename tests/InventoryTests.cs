@@ -16,7 +16,7 @@ namespace Torvibex.Tests
         const int Wood = 10001, Hoe = 10010, Berry = 10021, Bread = 10022, Tea = 10023, Recipe = 10030, Potion = 10033,
             Fragment = 10035, Flowerpot = 10040;
 
-        static void Key(string key) { HostInput.SetKey(key, true); Frames(Dt); HostInput.SetKey(key, false); Frames(0.2f); }
+        static void Key(string key, float hold = Dt) { HostInput.SetKey(key, true); Frames(hold); HostInput.SetKey(key, false); Frames(0.2f); }
         static void Console(string line) => System<HelpSystem>().ExecuteCommand(line); // what F1's console sends
         static InventorySystem Inv => System<InventorySystem>();
         static int Count(int id) => Inv.GetInventoryCount(id);
@@ -402,8 +402,7 @@ namespace Torvibex.Tests
             Key("e"); // still a building site
             Assert.Null(UIKit.GetPanel<UIWarehousePanel>());
 
-            site.State = 2;
-            ConstructionMgr.Instance.Refresh();
+            Key("e", 11f); // held: the player builds it
             Console($"add_item {Wood} 5");
             WalkTo(10, 10);
             WalkTo(11.5f, 6.5f);

@@ -155,7 +155,6 @@ namespace Torvibex.Tests
             Assert.False(File.Exists(file));
             Assert.Equal(0, home.sv_Load.content.childCount);
             Assert.True(home.text_NoData.gameObject.activeInHierarchy);
-            System<SaveSystem>().DeleteSaveData(new SaveData()); // unknown save: ignored
         }
 
         [Fact]

@@ -4,7 +4,6 @@ using System.Linq;
 using QFramework;
 using cfg;
 using DG.Tweening;
-using Sirenix.OdinInspector;
 using UnityEngine.Events;
 using UnityEngine;
 using cfg.item;

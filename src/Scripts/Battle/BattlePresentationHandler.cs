@@ -12,74 +12,55 @@ namespace Torvibex
     /// </summary>
     public class BattlePresentationHandler : IBattlePresentation
     {
-        // 表现未回复时的最长等待（秒），玩家回合不限时
-        private const float PanelTimeout = 30f;
-        private const float PetTimeout = 5f;
-
-        private IEnumerator SendAndWait<T>(T eventData, float timeout, string keyword = null)
+        private IEnumerator SendAndWait<T>(T eventData, string keyword = null)
         {
             keyword = keyword ?? typeof(T).Name;
             bool done = false;
             var unRegister = TypeEventSystem.Global.Register<ContinueEvent>(e => done |= e.Keyword == keyword);
-            try
-            {
-                TypeEventSystem.Global.Send(eventData);
-            }
-            catch (System.Exception e)
-            {
-                // 某个表现部件出错时不中断战斗流程
-                Debug.LogException(e);
-            }
-            float time = 0;
-            while (!done && (timeout <= 0 || time < timeout))
-            {
-                time += Time.deltaTime;
-                yield return null;
-            }
+            TypeEventSystem.Global.Send(eventData);
+            yield return new WaitUntil(() => done);
             unRegister.UnRegister();
-            if (!done)
-                Debug.LogWarning($"[Battle] {keyword} 表现超时");
         }
 
         public IEnumerator BattleStart()
         {
-            yield return SendAndWait(new BattleStartEvent(), PanelTimeout);
+            yield return SendAndWait(new BattleStartEvent());
         }
 
         public IEnumerator ShowBattleMsg(string str)
         {
-            yield return SendAndWait(new ShowBattleMsgEvent() { Str = str }, PanelTimeout);
+            yield return SendAndWait(new ShowBattleMsgEvent() { Str = str });
         }
 
         public IEnumerator PetStaminaUpdate(BattlePetData pet, float value)
         {
-            yield return SendAndWait(new PetStaminaUpdateEvent() { PetId = pet.ID, UpdateValue = value }, PetTimeout);
+            yield return SendAndWait(new PetStaminaUpdateEvent() { PetId = pet.ID, UpdateValue = value });
         }
 
         public IEnumerator PetHpUpdate(BattlePetData pet, float value)
         {
-            yield return SendAndWait(new PetHpUpdateEvent() { PetId = pet.ID, UpdateValue = value }, PetTimeout);
+            yield return SendAndWait(new PetHpUpdateEvent() { PetId = pet.ID, UpdateValue = value });
         }
 
         public IEnumerator PetActionEffect(BattlePetData pet, string effectName)
         {
             if (string.IsNullOrEmpty(effectName))
                 yield break;
-            yield return SendAndWait(new PetActionEffectEvent() { PetId = pet.ID, EffectName = effectName }, PetTimeout);
+            yield return SendAndWait(new PetActionEffectEvent() { PetId = pet.ID, EffectName = effectName });
         }
 
         public IEnumerator PetActionAnimation(BattlePetData pet, string animationName)
         {
-            yield return SendAndWait(new PetActionAnimationEvent() { PetId = pet.ID, AnimationName = animationName }, PetTimeout);
+            yield return SendAndWait(new PetActionAnimationEvent() { PetId = pet.ID, AnimationName = animationName });
         }
 
         public IEnumerator PetGetExp(List<(BattlePetData, int, int)> infos)
         {
-            yield return SendAndWait(new PetGetExpEvent() { Infos = infos }, PanelTimeout);
+            yield return SendAndWait(new PetGetExpEvent() { Infos = infos });
             foreach (var (pet, _, oldLevel) in infos)
             {
                 if (pet.Level > oldLevel)
-                    yield return SendAndWait(new PetLevelUpEvent() { Pet = pet, LevelUpCount = pet.Level - oldLevel }, PanelTimeout, "EnterLevelUp");
+                    yield return SendAndWait(new PetLevelUpEvent() { Pet = pet, LevelUpCount = pet.Level - oldLevel }, "EnterLevelUp");
             }
         }
 
@@ -93,7 +74,7 @@ namespace Torvibex
 
         public IEnumerator DamageTextEffect(BattlePetData pet, string text, Color color, float size = 1.1f)
         {
-            yield return SendAndWait(new DamageTextEffectEvent() { PetId = pet.ID, Text = text, Color = color, Size = size }, PetTimeout);
+            yield return SendAndWait(new DamageTextEffectEvent() { PetId = pet.ID, Text = text, Color = color, Size = size });
         }
 
         public IEnumerator PetTakeCondition(BattlePetData pet, ConditionsType conditionsType, float value, bool isEffect)
@@ -109,17 +90,17 @@ namespace Torvibex
 
         public IEnumerator CallBackPet(TeamType teamType)
         {
-            yield return SendAndWait(new CallBackPetEvent() { Team = teamType }, PanelTimeout);
+            yield return SendAndWait(new CallBackPetEvent() { Team = teamType });
         }
 
         public IEnumerator SummonPet(TeamType teamType, int index)
         {
-            yield return SendAndWait(new SummonPetEvent() { Team = teamType, Index = index }, PanelTimeout);
+            yield return SendAndWait(new SummonPetEvent() { Team = teamType, Index = index });
         }
 
         public IEnumerator CapturePet(BattlePetData targetPet, bool[] result)
         {
-            yield return SendAndWait(new CapturePetEvent() { CaptureResult = result }, PanelTimeout);
+            yield return SendAndWait(new CapturePetEvent() { CaptureResult = result });
         }
 
         public IEnumerator SetCurBattlePet(TeamType teamType, int index)
@@ -130,7 +111,7 @@ namespace Torvibex
 
         public IEnumerator PlayerTurn()
         {
-            yield return SendAndWait(new PlayerTurnEvent(), 0);
+            yield return SendAndWait(new PlayerTurnEvent());
         }
     }
 }

@@ -28,7 +28,7 @@ namespace Torvibex
                 pet.SDEFQuality = member.SDEFQ;
                 pet.SPEQuality = member.SPEQ;
                 var skills = new List<int>();
-                foreach (var s in (member.Skills ?? "").Split(',', '|', ';'))
+                foreach (var s in (member.Skills ?? "").Split(','))
                 {
                     if (int.TryParse(s.Trim(), out var skillID))
                         skills.Add(skillID);

@@ -692,7 +692,7 @@ namespace Torvibex
 						{
 							if (confirm)
 							{
-								CloseSelf();
+								EndDialogue();
 								Game.Interface.SendCommand(new Command_UpgradeScoreTitle());
 							}
 							else

@@ -25,13 +25,9 @@ public class PetSystem : AbstractSystem
     /// <summary>
     /// 按配置添加一只1级宠物（随机性别与资质），首次获得时解锁图鉴
     /// </summary>
-    public bool AddPetData(int configID, out PetData data)
+    public void AddPetData(int configID, out PetData data)
     {
-        data = null;
-        var table = this.GetModel<ConfigModel>().GetTable().TBPet;
-        if (!table.DataMap.ContainsKey(configID))
-            return false;
-
+        var info = this.GetModel<ConfigModel>().GetTable().TBPet.DataMap[configID];
         data = new PetData();
         data.ID = this.GetUtility<GuidUtility>().GetGuid(ConfigModel.GuidTitle_Pet);
         data.Gender = Random.Range(0, 2);
@@ -45,9 +41,8 @@ public class PetSystem : AbstractSystem
         PetData.Add(data);
         data.ResetData(configID, 1);
 
-        UnLockPet(table.DataMap[configID]);
+        UnLockPet(info);
         TypeEventSystem.Global.Send(new GetPetEvent() { PetID = configID });
-        return true;
     }
 
     /// <summary>
@@ -55,8 +50,7 @@ public class PetSystem : AbstractSystem
     /// </summary>
     public void AddPetFromHelp(int id, int level)
     {
-        if (!AddPetData(id, out var data))
-            return;
+        AddPetData(id, out var data);
         data.ResetData(id, level);
         for (int i = 0; i < ConfigModel.Pet_MaxTeamCount; i++)
         {

@@ -99,7 +99,6 @@ namespace Torvibex
 			btn_Apply.onClick.AddListener(() =>
 			{
 				CloseSelf();
-				Player.Instance.LockPlayer(false); // 编辑结束时重新打开本面板会再次锁定
 				var expendItemExchanges = new List<(int, int)>();
 				foreach (var i in this.GetModel<ConfigModel>().GetTable().TBFlooring.DataMap[configID].ExpendItem)
 					expendItemExchanges.Add((i.Id, i.Num));
@@ -118,6 +117,7 @@ namespace Torvibex
 				}, curTileSign =>
 				{
 					UIKit.ClosePanel<UIOperationTipPanel>();
+					Player.Instance.LockPlayer(false);
 					UIKit.OpenPanel<UIFlooringMenuPanel>();
 				});
 			});

@@ -130,7 +130,7 @@ namespace Torvibex
 		bool IsInWhitelist(string tileName, string baseTileName)
 		{
 			this.GetSystem<TilemapSystem>().mWhitelistOfSetPavageTiles.TryGetValue(tileName, out var whitelist);
-			return string.IsNullOrEmpty(whitelist) || whitelist.Split(',', ';', '|', ' ').Contains(baseTileName);
+			return string.IsNullOrEmpty(whitelist) || whitelist.Split(',').Contains(baseTileName);
 		}
 
 		// 有农场的铺装画耕地(Soil), 其余画Pavage
