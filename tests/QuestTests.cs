@@ -237,6 +237,8 @@ namespace Torvibex.Tests
             Assert.True(Game.Interface.SendQuery(new Query_GetGameStateFlag<bool> { Key = ConfigModel.Flag_PlayerModel_SchoolYearCanUpgrade }));
             Talk(10004, 100400, false, "Upgrade my title.");
             Click(UIKit.GetPanel<UICommonConfirmPanel>().btn_Enter);
+            Frames(0.5f);
+            Assert.NotNull(UIKit.GetPanel<UIEscMenuPanel>()); // the HUD is back
             Assert.Equal("Sophomore", score.CurrentScoreTitleLevel.Title);
             Assert.Equal(1, Record(100020));
             Assert.False(Game.Interface.SendQuery(new Query_GetGameStateFlag<bool> { Key = ConfigModel.Flag_PlayerModel_SchoolYearCanUpgrade }));
