@@ -3,6 +3,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Torvibex;
 using UnityEngine;
@@ -69,6 +70,38 @@ void Show(GameObject o, int depth, StringBuilder sb)
         if (child.gameObject.activeSelf) Show(child.gameObject, depth + 1, sb);
 }
 
+// A component's serialized field of that name (public or [SerializeField]), as a scene file names it
+FieldInfo Field(Type t, string name)
+{
+    for (; t != null; t = t.BaseType)
+        if (t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f
+            && (f.IsPublic || f.IsDefined(typeof(SerializeField), false))) return f;
+    return null;
+}
+
+// The prefab as a scene file holds it: made by name, its field values set before it wakes, a step in front of the player
+void Place(string[] words)
+{
+    if (Player.Instance == null) { Console.WriteLine("[host] no player to place in front of"); return; }
+    var asleep = new GameObject("place");
+    asleep.SetActive(false);
+    var placed = Object.Instantiate(PrefabFactory.Get(words[0]), asleep.transform);
+    placed.name = words[0];
+    foreach (var pair in words.Skip(1).Select(w => w.Split('=', 2)))
+    {
+        int set = 0;
+        foreach (var c in placed.GetComponentsInChildren<Component>(true))
+            if (pair.Length == 2 && Field(c.GetType(), pair[0]) is FieldInfo f)
+                try { f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1], true) : Convert.ChangeType(pair[1], f.FieldType, CultureInfo.InvariantCulture)); set++; }
+                catch (Exception e) when (e is FormatException or InvalidCastException or ArgumentException or OverflowException) { }
+        if (set == 0) Console.WriteLine($"[host] no field takes '{string.Join("=", pair)}'");
+    }
+    var front = Player.Instance.PlayerInteract.InteractFocus.rotation * Vector3.right;
+    placed.transform.position = Player.Instance.transform.position + front * 1.5f;
+    placed.transform.SetParent(null);
+    Object.Destroy(asleep);
+}
+
 var root = new GameObject("GameRoot");
 Object.Instantiate(PrefabFactory.Get("Pointer"), root.transform).name = "Pointer";
 root.AddComponent<GameRoot>().OpenTest = true;
@@ -101,6 +134,20 @@ while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
             HostInput.SetKey(k[0], true);
             Frames(k.Length > 1 ? Seconds(k[1]) : Dt);
             HostInput.SetKey(k[0], false);
+            Frames(0.2f);
+            break;
+        case "place":
+            if (arg == "") Console.WriteLine("[host] place needs a prefab name");
+            else Place(arg.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            Frames(0.2f);
+            break;
+        case "hold":
+        case "release":
+            HostInput.SetKey(arg, parts[0] == "hold");
+            Frames(Dt);
+            break;
+        case "hover":
+            if (Find(arg) is GameObject hovered) HostPointer.Enter(hovered);
             Frames(0.2f);
             break;
         case "type":

@@ -14,16 +14,10 @@ namespace Torvibex.Tests
         static DialogueTrigger Npc(int id)
         {
             var go = Object.Instantiate(PrefabFactory.Get("NPC"));
-            go.GetComponent<NPC>().sg_NPC.gameObject.AddComponent<CharacterCustomizer>();
             go.GetComponent<NPC>().NpcID = id;
-            var trigger = go.AddComponent<DialogueTrigger>();
+            var trigger = go.GetComponent<DialogueTrigger>();
             trigger.NpcID = id;
-            trigger.InteractTips = "Talk";
             trigger.DialogueID = 100000 + (id - 10000) * 100;
-            var hit = new GameObject("InteractTrigger").AddComponent<InteractTrigger>();
-            hit.Owner = go;
-            hit.transform.SetParent(go.transform);
-            hit.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
             go.transform.position = new Vector3(20 * (id - 10000), 50);
             Frames(0.1f);
             return trigger;
@@ -55,10 +49,10 @@ namespace Torvibex.Tests
             Settle();
         }
 
-        static void Key(string key)
+        static void Key(string key, float hold = Dt)
         {
             HostInput.SetKey(key, true);
-            Frames(Dt);
+            Frames(hold);
             HostInput.SetKey(key, false);
             Frames(0.5f);
         }
@@ -394,12 +388,21 @@ namespace Torvibex.Tests
         public void RentingTheStallPaysAndSetsUpMirasStall()
         {
             NewGame();
-            SetCoins(0);
-            System<DecorationSystem>().AddDecorationData(10042, 3, 3, 0, out var stall);
+            Key("downArrow", 2.5f); // through the room's door to the farm
+            Frames(3f);
+            Add(10042, 1);
+            Key("1");
+            Key("e", 2.5f); // the stall is placed in front of the player
+            var stall = Model<PlayerModel>().mDecorationDatas.Single();
             Game.Interface.SendCommand(new Command_ModifyNpcFeelValue { NpcID = Mira, Value = 30 });
-            System<DecorationSystem>().TempStallDailyUpdate();
+            System<HelpSystem>().ExecuteCommand("sleep 24");
+            Frames(2f);
+            Key("enter");
+            Frames(5f);
             Assert.Equal(2, stall.ShopID);
-            Talk(Npc(Mira));
+            SetCoins(0);
+            Key("e"); // the keeper stands at the stall
+            Settle();
             Choose("Rent the stall on my farm.");
             Assert.Equal("Thank you! I will set up my stall on your farm for a few days.", Said);
             Assert.Equal(50, Coins);
