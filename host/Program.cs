@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using Newtonsoft.Json;
 using Torvibex;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -92,8 +93,9 @@ void Place(string[] words)
         int set = 0;
         foreach (var c in placed.GetComponentsInChildren<Component>(true))
             if (pair.Length == 2 && Field(c.GetType(), pair[0]) is FieldInfo f)
-                try { f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1], true) : Convert.ChangeType(pair[1], f.FieldType, CultureInfo.InvariantCulture)); set++; }
-                catch (Exception e) when (e is FormatException or InvalidCastException or ArgumentException or OverflowException) { }
+                try { f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1], true) : typeof(IConvertible).IsAssignableFrom(f.FieldType)
+                        ? Convert.ChangeType(pair[1], f.FieldType, CultureInfo.InvariantCulture) : JsonConvert.DeserializeObject(pair[1], f.FieldType)); set++; } // lists, objects: JSON
+                catch (Exception e) when (e is FormatException or InvalidCastException or ArgumentException or OverflowException or JsonException) { }
         if (set == 0) Console.WriteLine($"[host] no field takes '{string.Join("=", pair)}'");
     }
     var front = Player.Instance.PlayerInteract.InteractFocus.rotation * Vector3.right;
