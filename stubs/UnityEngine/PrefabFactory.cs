@@ -32,7 +32,7 @@ namespace UnityEngine
                 if (type != null) Fill(go.AddComponent(type), 0);
                 // components the prefab holds beside those its fields name: Resources/Prefabs/<name>.json
                 // {"child": ["Type", {"type": "Type", "field": value}, {"parent": "child path", "active": false, "layer": 11}, ...]} ("" = the prefab's own object; a Type it already
-                // holds gets the values; a value "/path" for an object field = the prefab's object at that path, "/" its root)
+                // holds gets the values; a value "/path" for an object field = the prefab's object at that path, "/" its root; null = the field stays empty, without its blank child)
                 // prefabs named by data plus suffixes (Effect_Conditions_Target_Burnt_1) share the description of a prefix
                 var desc = Resources.ReadText("Prefabs/" + name);
                 for (var n = name; desc == null && type == null && n.LastIndexOf('_') > 0;) desc = Resources.ReadText("Prefabs/" + (n = n.Substring(0, n.LastIndexOf('_'))));
@@ -62,6 +62,8 @@ namespace UnityEngine
                                         f.SetValue(comp, f.FieldType == typeof(GameObject) ? at.gameObject : (object)at.GetComponent(f.FieldType));
                                         p.Remove();
                                     }
+                                    else if (p.Value.Type == Newtonsoft.Json.Linq.JTokenType.Null && ct.GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(comp) is Component blank)
+                                        Engine.DestroyNow(blank.gameObject);
                                 Newtonsoft.Json.JsonConvert.PopulateObject(fields.ToString(), comp);
                             }
                         }
