@@ -266,7 +266,7 @@ namespace Torvibex.Tests
             Game.Interface.SendCommand(new Command_SetGameStateFlag<int> { Flag = ConfigModel.Flag_PlayerModel_EnemyEncounterRecord, Key = $"{ConfigModel.Flag_PlayerModel_EnemyEncounterRecord}_10030", DefaultValue = 3 });
             Talk(bram);
             Choose("Toss a coin into the well (50 coins).");
-            Assert.Equal(0, Coins);
+            Assert.Equal(200 * Count(10033), Coins); // the cost is taken (one wish in 100 finds the reward: 200 coins and a potion)
             Assert.Null(UIKit.GetPanel<UIBattlePanel>());
 
             Key("enter");

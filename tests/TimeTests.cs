@@ -213,7 +213,7 @@ namespace Torvibex.Tests
             Stm(-100);
             Key("e", 0.5f);
             Assert.Equal(50, Coins);                               // no work done
-            Assert.Equal("我感觉有点不舒服..", Object.FindObjectOfType<QuickTalkControl>().Text.text);
+            Assert.Equal("我感觉有点不舒服..".Localized(), Object.FindObjectOfType<QuickTalkControl>().Text.text);
             Frames(8f);
             Assert.Equal("TeachBuild", Flag<string>(ConfigModel.Flag_PlayerModel_LastRoomName));
             Assert.Equal(new Vector3(15, 3.5f, 0), Player.Instance.transform.position);
