@@ -458,7 +458,7 @@ namespace Torvibex.Tests
             Frames(4f);
             Assert.Equal(1, Flag<int>($"{ConfigModel.Flag_PlayerModel_PlotSequenceRecord}_HideAndSeekIndex"));
             Assert.True(Date.TimeSwitch);                           // the player is free again
-            Assert.Equal("它好像被我吓跑了。。。", Object.FindObjectOfType<QuickTalkControl>().Text.text);
+            Assert.Equal("它好像被我吓跑了。。。".Localized(), Object.FindObjectOfType<QuickTalkControl>().Text.text);
             Assert.True(Vector3.Distance(new Vector3(9, 2, 0), hiding.transform.position) < 0.5f);   // ran to the next spot
 
             new GameObject("DropMgr").AddComponent<DropMgr>();
